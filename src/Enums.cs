@@ -1,39 +1,4 @@
 public enum OperationType { Register, ChangePassword }
-public enum MsgType
-{
-    None,
-
-    Request_Login,
-    Request_PhoneExist,
-    Request_VerifyAccount,
-    Request_GetVerifyCode,
-    Request_Register,
-    Request_ChangePassword,
-    Request_GetAccountData,
-    Request_UpdateAccountData,
-    Request_Quit,
-    Request_GetUserVIPData,
-    Request_SetUserVIPData,
-    Request_AddUserPurchaseRecord,
-    Request_GetDiscountInfo,
-    Request_AddDiscountPurchaseRecord,
-
-    Response_Login,
-    Response_PhoneExist,
-    Response_VerifyAccount,
-    Response_GetVerifyCode,
-    Response_Register,
-    Response_ChangePassword,
-    Response_GetAccountData,
-    Response_UpdateAccountData,
-    Response_Quit,
-    Response_GetUserVIPData,
-    Response_SetUserVIPData,
-    Response_AddUserPurchaseRecord,
-    Response_GetDiscountInfo,
-    Response_AddDiscountPurchaseRecord
-}
-
 public enum LoginResult
 {
     None,

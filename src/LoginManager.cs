@@ -152,7 +152,7 @@ public class LoginManager : MonoBehaviour
     private void MsgProcessor(string _msgStr, UnityAction _action) {
         MsgType msgType = MsgData.GetMsgType(_msgStr);
 
-        if (msgType == MsgType.Error) {
+        if (msgType == MsgType.None) {
             return;
         }
 
@@ -411,7 +411,7 @@ public class LoginManager : MonoBehaviour
     }
 
     // Send Set user that VIP request
-    public static void SendSetVIPDataRequest(VIPData _newData, UnityAction _action)
+    public static void SendSetVIPDataRequest(VIPData _newData, UnityAction _action = null)
     {
         ExecuteDelay(0.2f, () =>
         {

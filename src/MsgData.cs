@@ -366,22 +366,3 @@ public enum MsgType
     Response_GetDiscountInfo = 114,
     #endregion
 }
-public enum LoginResult
-{
-    /// <summary>
-    /// 无
-    /// </summary>
-    None= 0,
-    /// <summary>
-    /// 账户或密码错误
-    /// </summary>
-    AccountUnexist = 1,
-    /// <summary>
-    /// 该设备已注册
-    /// </summary>
-    DeviceExist = 2,
-    /// <summary>
-    /// 登陆成功
-    /// </summary>
-    Succeed = 3,
-}

@@ -444,7 +444,7 @@ public class NoteHelper : MonoBehaviour
                     m_MyGroupNoteList[i].m_Obj_Stem.GetComponent<RectTransform>().sizeDelta += Vector2.up * (m_MyGroupNoteList[i].transform.localPosition.y - _lowestVal);
                 }
                 break;
-            case NoteStemType.UnKnown:
+            case NoteStemType.Null:
             case NoteStemType.Up:
                 float _highestVal = 0;
                 for (int i = 0; i < m_MyGroupNoteList.Count; i++)
@@ -470,7 +470,7 @@ public class NoteHelper : MonoBehaviour
         {
             return;
         }
-        if(m_NoteData.m_Beam_1 == NoteBeamType.UnKnown && m_NoteData.m_Beam_2 == NoteBeamType.UnKnown)
+        if(m_NoteData.m_Beam_1 == NoteBeamType.Null && m_NoteData.m_Beam_2 == NoteBeamType.Null)
         {
             return;
         }
@@ -504,7 +504,7 @@ public class NoteHelper : MonoBehaviour
     {
         // Rests and unknown notes are never marked as played. Muted notes are marked as played but
         // make no sound.
-        if (m_NoteData.m_NoteType == NoteType.Rest || m_NoteData.m_NoteType == NoteType.UnKnown)
+        if (m_NoteData.m_NoteType == NoteType.Rest || m_NoteData.m_NoteType == NoteType.Null)
         {
             return;
         }

@@ -5,6 +5,8 @@ using UnityEngine;
 
 public class SecurityManager
 {
+    public const string c_Pss = "CHANGEME";
+
     ///DES加密  
     public static string MD5Encrypt(string pToEncrypt, string sKey)
     {

@@ -161,7 +161,7 @@ public class WeChatUIManager : MonoBehaviour
             instance.m_Btn_PaySilver.image.color = Color.gray;
             instance.m_Btn_PaySilver.onClick.AddListener(() =>
             {
-                NoticeManager.Show("您当前为 VIP2，无需购买 VIP1");
+                NoticeManager.Show("您当前为 VIP2，无需购买 VIP1", NoticeType.Type_1);
             });
         }
         else
@@ -233,7 +233,7 @@ public class WeChatUIManager : MonoBehaviour
     {
         if (string.IsNullOrEmpty(m_InputField_Discount.text))
         {
-            NoticeManager.Show("请输入优惠码");
+            NoticeManager.Show("请输入优惠码", NoticeType.Type_1);
             return;
         }
         LoginManager.SendGetDiscountInfoRequest(m_InputField_Discount.text, () => { });
