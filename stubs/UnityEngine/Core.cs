@@ -510,7 +510,7 @@ namespace UnityEngine
         }
 
         private static bool Serialized(FieldInfo f, bool engineType) =>
-            !f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(f.FieldType)
+            !f.IsStatic && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && !typeof(Delegate).IsAssignableFrom(f.FieldType)
             && (engineType ? !f.Name.StartsWith("m_Children") && f.Name != "m_Parent" : f.IsPublic || f.IsDefined(typeof(SerializeField)));
 
         private static void CopyFields(Component src, Component dst, Dictionary<Object, Object> map)
