@@ -119,8 +119,7 @@ namespace UnityEngine
             {
                 var parts = name.Split('/', 2);
                 var root = PlayerLoop.Roots.FirstOrDefault(g => g.name == parts[0] && g.activeInHierarchy);
-                var found = root?.transform.Find(parts[1]);
-                return found != null && found.gameObject.activeInHierarchy ? found.gameObject : null;
+                return root?.transform.Find(parts[1])?.gameObject;
             }
             foreach (var root in PlayerLoop.Roots.ToList())
                 foreach (var go in root.transform.Walk(false))
@@ -329,12 +328,17 @@ namespace UnityEngine
         private static readonly MainThreadContext s_Context = new MainThreadContext();
         private static readonly Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
 
+        /// <summary>The scene's root objects, for the host.</summary>
+        public static IReadOnlyList<GameObject> RootGameObjects => Roots.ToList();
+
         /// <summary>Installs the main thread's SynchronizationContext (await continuations run in the next frame).</summary>
         public static void Install() => SynchronizationContext.SetSynchronizationContext(s_Context);
 
-        /// <summary>Forgets every object: a new, empty scene.</summary>
+        /// <summary>Destroys every object at once: a new, empty scene.</summary>
         public static void Reset()
         {
+            foreach (var c in Components) { c.m_Destroyed = true; c.gameObject.m_Destroyed = true; }
+            foreach (var g in Roots) foreach (var o in g.transform.Walk(true)) o.m_Destroyed = true;
             Roots.Clear(); Components.Clear(); Coroutines.Clear(); s_Destroys.Clear();
             Time.time = 0; Time.deltaTime = 0;
             Resources.Clear();

@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Test helper: starts the example's scene in a fresh data folder and drives it with its commands.</summary>
+public sealed class App
+{
+    public static readonly string Root = FindRoot();
+    public readonly Host Host;
+    public readonly string Data;
+
+    public App(string data = null)
+    {
+        Environment.SetEnvironmentVariable("WEB_MIRROR", Path.Combine(Root, "webroot"));
+        Data = data ?? Directory.CreateTempSubdirectory("app").FullName;
+        Host = new Host(Data, 1);
+    }
+
+    private static string FindRoot()
+    {
+        var dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!Directory.Exists(Path.Combine(dir.FullName, "webroot"))) dir = dir.Parent;
+        return dir.FullName;
+    }
+
+    /// <summary>Runs commands; a command that fails fails the test.</summary>
+    public string Run(params string[] commands)
+    {
+        string output = "";
+        foreach (var c in commands)
+        {
+            output = Host.Execute(c);
+            Assert.False(output.StartsWith("error:"), c + " -> " + output);
+        }
+        return output;
+    }
+
+    public static GameObject Obj(string path) => GameObject.Find(path) ?? throw new ArgumentException("no object " + path);
+    public static bool Active(string path) => Obj(path).activeInHierarchy;
+    public static string Text(string path) => Obj(path).GetComponent<Text>().text;
+    public static T Get<T>(string path) where T : Component => Obj(path).GetComponent<T>();
+
+    /// <summary>The notice that shows now (one-button, loading or two-button panel), or null.</summary>
+    public static string Notice()
+    {
+        foreach (var n in new[] { "1", "3", "2" })
+            if (Active("NoticeManager/m_Panel_Type" + n)) return Text("NoticeManager/m_Panel_Type" + n + "/m_Text_Notice_Type" + n);
+        return null;
+    }
+}
