@@ -92,8 +92,14 @@ public static class Scene
         FieldInfo Field(string name) => type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
         FillField(c, Field(panelField), null, 0);
         var panel = Field(panelField).GetValue(c) is Component pc ? pc.gameObject : (GameObject)Field(panelField).GetValue(c);
-        foreach (var name in fields) FillField(c, Field(name), panel.transform, 0);
+        Into(c, panel, fields);
         return panel;
+    }
+
+    /// <summary>Fills the named fields with children of <paramref name="parent"/>.</summary>
+    private static void Into(Component c, GameObject parent, params string[] fields)
+    {
+        foreach (var name in fields) FillField(c, c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic), parent.transform, 0);
     }
 
     private static bool Hidden(string fieldName) => fieldName.Contains("Panel") || fieldName.Contains("ContainerRoot");
@@ -301,6 +307,44 @@ public static class Scene
         Group(notice, "m_Panel_Type2", "m_Text_Notice_Type2");
         Group(notice, "m_Panel_Type3", "m_Text_Notice_Type3", "m_Text_BtnConfirm", "m_Text_BtnCancel", "m_Btn_Confirm_TwoBtn", "m_Btn_Cancel_TwoBtn");
         Group(notice, "m_Panel_Type4", "m_Text_Notice_Type4", "m_Text_CountDown_Type4");
+        var ui = Get<UIManager>();
+
+        // The payment panel the app opens is the WeChat panel.
+        ui.m_Panel_WXPay = Hide(Get<WeChatUIManager>().transform.Find("Panel_WeChatPay").gameObject);
+
+        // Login page and the register / change-password panel, with the handlers the inspector wires.
+        var register = Get<RegisterManager>();
+        Into(ui, ui.m_PC_Page_Login, "m_InputField_PC_UserName", "m_InputField_PC_UserPassword", "m_Toggle_PC_RememberPassword", "m_Btn_Register", "m_Btn_ChangePassword");
+        Child<Button>(ui.m_PC_Page_Login.transform, "Btn_Login").onClick.AddListener(ui.BtnEvent_Login);
+        ui.m_Btn_Register.onClick.AddListener(register.BtnEvent_OpenRegisterPanel);
+        ui.m_Btn_ChangePassword.onClick.AddListener(register.BtnEvent_OpenChangePasswordPanel);
+        ui.m_Toggle_PC_RememberPassword.onValueChanged.AddListener(_ => ui.OnRememberPasswordToggleChanged());
+        ui.m_InputField_PC_UserPassword.onValueChanged.AddListener(_ => ui.OnPasswordValueChanged());
+        Group(register, "m_Panel_RegisterRoot", "m_Text_Title", "m_Text_SubmitBtn", "m_IF_Register_Phone", "m_Text_Register_VerifyResult",
+            "m_IF_Register_Password", "m_Text_Register_PasswordVerifyResult", "m_IF_Register_PasswordRepeat", "m_Text_Register_PasswordRepeatVerifyResult",
+            "m_IF_Register_VerifyCode", "m_Btn_Register_VerifyCode", "m_Btn_Register_Register", "m_Btn_Register_Close");
+        Child<Text>(register.m_Btn_Register_VerifyCode.transform, "Text").text = "获取验证码";
+        register.m_Btn_Register_VerifyCode.interactable = register.m_Btn_Register_Register.interactable = false;
+        register.m_IF_Register_Phone.onValueChanged.AddListener(_ => register.EditEvent_Register_PhoneNumber());
+        register.m_IF_Register_Phone.onEndEdit.AddListener(_ => register.EndEditEvent_Register_PhoneNumber());
+        register.m_IF_Register_Password.onValueChanged.AddListener(_ => register.EditEvent_Register_Password());
+        register.m_IF_Register_Password.onEndEdit.AddListener(_ => register.EndEditEvent_Register_Password());
+        register.m_IF_Register_PasswordRepeat.onValueChanged.AddListener(_ => register.EditEvent_Register_PasswordRepeat());
+        register.m_IF_Register_PasswordRepeat.onEndEdit.AddListener(_ => register.EndEditEvent_Register_PasswordRepeat());
+        register.m_IF_Register_VerifyCode.onValueChanged.AddListener(_ => register.EditEvent_Register_VerifyCode());
+        register.m_Btn_Register_VerifyCode.onClick.AddListener(register.BtnEvent_Register_GetVerifyCode);
+        register.m_Btn_Register_Register.onClick.AddListener(register.BtnEvent_Register_Submit);
+        register.m_Btn_Register_Close.onClick.AddListener(register.BtnEvent_Register_Close);
+
+        // User centre: everything inside its container; each calendar cell is a button.
+        var user = Get<UserCenter>();
+        Group(user, "m_ContainerRoot", "m_Text_Account", "m_Text_LearnedTimeToday", "m_Text_LearnedCount", "m_Text_SignInCount", "m_TaskListen",
+            "m_TaskSing", "m_TaskExam", "m_Calendar", "m_UpdateVIP", "m_Btn_VIP_Silver", "m_Btn_VIP_Golden", "m_Text_VIP_ExpireDate");
+        Child<Button>(user.m_ContainerRoot.transform, "Btn_Close").onClick.AddListener(user.BtnEvent_Close);
+        var cell = user.m_Calendar.m_DateHelperPrefab;
+        Add<Button>(cell.gameObject).onClick.AddPersistentListener(cell, nameof(DateHelper.TriggerEvent_OnClick));
+        Child<Button>(user.m_Calendar.transform, "Btn_PreviousMonth").onClick.AddListener(user.m_Calendar.BtnEvent_PreviousMonth);
+        Child<Button>(user.m_Calendar.transform, "Btn_NextMonth").onClick.AddListener(user.m_Calendar.BtnEvent_NextMonth);
     }
 
     private static PianoKeyboardHelper Key(string name, string label)

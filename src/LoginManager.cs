@@ -47,8 +47,8 @@ public class LoginManager : MonoBehaviour
 
     public static Socket s_MySocket = null;                             // 服务通信套接字
 
-    // 使用前请查看外网和内网IP并修改
-    public const string c_IPAddress = "203.0.113.10";                 // 外网IP
+    // 使用前请查看外网和内网IP并修改；环境变量 SERVER_IP 优先
+    public static readonly string c_IPAddress = Environment.GetEnvironmentVariable("SERVER_IP") ?? "203.0.113.10";                 // 外网IP
     public const int c_Port = 13000;                                    // 端口号
 
     private const int c_MsgBufferLength = 1024;                         // 消息缓冲区长度

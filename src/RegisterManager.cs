@@ -50,7 +50,7 @@ public class RegisterManager : MonoBehaviour
     {
         VerifyCodeBtnCountdown(m_Btn_Register_VerifyCode, 60, null);
 
-        IPEndPoint ipEndPoint = new IPEndPoint(IPAddress.Parse("203.0.113.10"), 13000); ;
+        IPEndPoint ipEndPoint = new IPEndPoint(IPAddress.Parse(LoginManager.c_IPAddress), LoginManager.c_Port); ;
         LoginManager.StartConnectServer(1, ipEndPoint, () =>
         {
             string encryptPhoneNumber = SecurityManager.MD5Encrypt(m_IF_Register_Phone.text, "CHANGEME");
@@ -66,7 +66,7 @@ public class RegisterManager : MonoBehaviour
     {
         NoticeManager.Show("提交信息...", NoticeType.Type_2);
 
-        IPEndPoint ipEndPoint = new IPEndPoint(IPAddress.Parse("203.0.113.10"), 13000); ;
+        IPEndPoint ipEndPoint = new IPEndPoint(IPAddress.Parse(LoginManager.c_IPAddress), LoginManager.c_Port); ;
         LoginManager.StartConnectServer(1, ipEndPoint, () =>
         {
             string encryptPhoneNumber = SecurityManager.MD5Encrypt(m_IF_Register_Phone.text, "CHANGEME");
@@ -278,7 +278,7 @@ public class RegisterManager : MonoBehaviour
         {
             NoticeManager.Show("正在验证数据有效性", NoticeType.Type_2);
 
-            IPEndPoint ipEndPoint = new IPEndPoint(IPAddress.Parse("203.0.113.10"), 13000); 
+            IPEndPoint ipEndPoint = new IPEndPoint(IPAddress.Parse(LoginManager.c_IPAddress), LoginManager.c_Port); 
 
             LoginManager.StartConnectServer(1, ipEndPoint, () =>
             {

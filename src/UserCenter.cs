@@ -15,6 +15,7 @@ public class UserCenter : MonoBehaviour
     private bool m_IsLearningSing;
     private bool m_IsLearningExam;
     private Coroutine m_Coroutine_UpdateTimer;
+    private Coroutine m_Coroutine_LearningTimer;
     #endregion
 
     #region Public Field
@@ -153,11 +154,11 @@ public class UserCenter : MonoBehaviour
 
     public void StartLearningTimer()
     {
-        if (m_Coroutine_UpdateTimer != null)
+        if (m_Coroutine_LearningTimer != null)
         {
-            StopCoroutine(m_Coroutine_UpdateTimer);
+            StopCoroutine(m_Coroutine_LearningTimer);
         }
-        m_Coroutine_UpdateTimer = StartCoroutine(ILearningTimer());
+        m_Coroutine_LearningTimer = StartCoroutine(ILearningTimer());
     }
 
     private IEnumerator ILearningTimer()

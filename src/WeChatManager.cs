@@ -62,7 +62,7 @@ public class WeChatManager : MonoBehaviour
     /// <summary>
     /// 服务器IP
     /// </summary>
-    public const string c_ServerIP = "203.0.113.10";
+    public static readonly string c_ServerIP = LoginManager.c_IPAddress;
     /// <summary>
     /// 服务器端口
     /// </summary>

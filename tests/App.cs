@@ -14,10 +14,15 @@ public sealed class App
     public readonly Host Host;
     public readonly string Data;
 
+    static App() => Environment.SetEnvironmentVariable("SERVER_IP", "127.0.0.1");
+
     public App(string data = null)
     {
         Environment.SetEnvironmentVariable("WEB_MIRROR", Path.Combine(Root, "webroot"));
         Data = data ?? Directory.CreateTempSubdirectory("app").FullName;
+        // A new process would start with these empty.
+        UserCenter.s_LearningDataList = new System.Collections.Generic.List<LearningData>();
+        MainManager.s_VIPData = null;
         Host = new Host(Data, 1);
     }
 
@@ -40,16 +45,25 @@ public sealed class App
         return output;
     }
 
-    public static GameObject Obj(string path) => GameObject.Find(path) ?? throw new ArgumentException("no object " + path);
+    public static GameObject Obj(string path) => GameObject.Find(path) is GameObject go && go ? go : throw new ArgumentException("no object " + path);
     public static bool Active(string path) => Obj(path).activeInHierarchy;
     public static string Text(string path) => Obj(path).GetComponent<Text>().text;
     public static T Get<T>(string path) where T : Component => Obj(path).GetComponent<T>();
+
+    /// <summary>Runs frames until the condition holds (at most 10 s of game time).</summary>
+    public void WaitFor(Func<bool> condition, string what = "condition")
+    {
+        for (int i = 0; i < 600 && !condition(); i++) Host.Frame();
+        Assert.True(condition(), "timed out waiting for " + what);
+    }
+
+    public void WaitForNotice(string text) => WaitFor(() => Notice() == text, "notice " + text + " (now " + Notice() + ")");
 
     /// <summary>The notice that shows now (one-button, loading or two-button panel), or null.</summary>
     public static string Notice()
     {
         foreach (var n in new[] { "1", "3", "2" })
-            if (Active("NoticeManager/m_Panel_Type" + n)) return Text("NoticeManager/m_Panel_Type" + n + "/m_Text_Notice_Type" + n);
+            if (GameObject.Find("NoticeManager/m_Panel_Type" + n).activeInHierarchy) return Text("NoticeManager/m_Panel_Type" + n + "/m_Text_Notice_Type" + n);
         return null;
     }
 }

@@ -33,7 +33,7 @@ public class StartTests
         var again = new App(app.Data);
         again.Run("wait 0.2");
         Assert.False(App.Active("PrivacyPolicyHandler/m_Panel_Content"));
-        Assert.Equal("13800000000", App.Get<UnityEngine.UI.InputField>("Canvas_UI/m_InputField_PC_UserName").text);
+        Assert.Equal("13800000000", App.Get<UnityEngine.UI.InputField>("Canvas_UI/Panel_UI_PC/Page_PC_Login/m_InputField_PC_UserName").text);
     }
 
     [Fact]

@@ -534,7 +534,10 @@ namespace UnityEngine
             {
                 case null: return null;
                 case Object o: return map.TryGetValue(o, out var m) ? m : o;
-                case Events.UnityEventBase e: return Activator.CreateInstance(e.GetType());
+                case Events.UnityEventBase e:
+                    var ne = (Events.UnityEventBase)Activator.CreateInstance(e.GetType());
+                    foreach (var (target, method) in e.m_Persistent) ne.AddPersistentListener((Object)CopyValue(target, map), method);
+                    return ne;
                 case Array a:
                     var na = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
                     for (int i = 0; i < a.Length; i++) na.SetValue(CopyValue(a.GetValue(i), map), i);

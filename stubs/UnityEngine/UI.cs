@@ -10,9 +10,23 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
+        /// <summary>Listeners set in the inspector: a target and a public method without arguments; Instantiate copies them.</summary>
+        internal List<(Object target, string method)> m_Persistent = new List<(Object, string)>();
+
+        /// <summary>Host: wires a listener as the inspector would.</summary>
+        public void AddPersistentListener(Object target, string methodName) => m_Persistent.Add((target, methodName));
+
+        protected void InvokePersistent()
+        {
+            foreach (var (target, method) in m_Persistent.ToArray())
+                if (target) Safe(() => target.GetType().GetMethod(method, Type.EmptyTypes).Invoke(target, null));
+        }
+
         protected static void Safe(Action call)
         {
-            try { call(); } catch (Exception e) { Debug.LogException(e); }
+            try { call(); }
+            catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException); }
+            catch (Exception e) { Debug.LogException(e); }
         }
     }
 
@@ -22,7 +36,7 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) => m_Calls.Add(call);
         public void RemoveListener(UnityAction call) => m_Calls.Remove(call);
         public void RemoveAllListeners() => m_Calls.Clear();
-        public void Invoke() { foreach (var c in m_Calls.ToArray()) Safe(() => c()); }
+        public void Invoke() { InvokePersistent(); foreach (var c in m_Calls.ToArray()) Safe(() => c()); }
     }
 
     public class UnityEvent<T0> : UnityEventBase
@@ -31,7 +45,7 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call) => m_Calls.Add(call);
         public void RemoveListener(UnityAction<T0> call) => m_Calls.Remove(call);
         public void RemoveAllListeners() => m_Calls.Clear();
-        public void Invoke(T0 arg) { foreach (var c in m_Calls.ToArray()) Safe(() => c(arg)); }
+        public void Invoke(T0 arg) { InvokePersistent(); foreach (var c in m_Calls.ToArray()) Safe(() => c(arg)); }
     }
 }
 
