@@ -96,13 +96,25 @@ public static class Scene
         return panel;
     }
 
+    /// <summary>The prefab a field holds, filled now.</summary>
+    private static GameObject FillPrefab(Component c, string field)
+    {
+        var f = c.GetType().GetField(field);
+        FillField(c, f, null, 0);
+        return ((Component)f.GetValue(c)).gameObject;
+    }
+
+    /// <summary>Wires a button field to a public handler, as the inspector does.</summary>
+    private static void Wire(Component c, string buttonField, string handler) =>
+        ((Button)c.GetType().GetField(buttonField).GetValue(c)).onClick.AddPersistentListener(c, handler);
+
     /// <summary>Fills the named fields with children of <paramref name="parent"/>.</summary>
     private static void Into(Component c, GameObject parent, params string[] fields)
     {
         foreach (var name in fields) FillField(c, c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic), parent.transform, 0);
     }
 
-    private static bool Hidden(string fieldName) => fieldName.Contains("Panel") || fieldName.Contains("ContainerRoot");
+    private static bool Hidden(string fieldName) => fieldName.Contains("Panel") || fieldName.Contains("ContainerRoot") || fieldName.Contains("Lock");
 
     // ---- helpers ----
 
@@ -117,7 +129,9 @@ public static class Scene
     public static Component Add(GameObject go, Type type)
     {
         if (typeof(Selectable).IsAssignableFrom(type) && go.GetComponent<Image>() == null) go.AddComponent<Image>();
-        return go.AddComponent(type);
+        var c = go.AddComponent(type);
+        if (c is ScrollRect scroll) scroll.content = (RectTransform)Go("Content", Go("Viewport", go.transform).transform).transform;
+        return c;
     }
 
     public static T Add<T>(GameObject go) where T : Component => (T)Add(go, typeof(T));
@@ -163,10 +177,8 @@ public static class Scene
         ui.m_PC_Page_FolderStyle = Page("Page_PC_FolderStyle");
         ui.m_PC_Page_FolderSub = Page("Page_PC_FolderSub");
 
-        var trueVideo = Child<ScrollRect>(ui.m_PC_Page_TrueVideo.transform, "Scroll View");
-        trueVideo.content = (RectTransform)Go("Content", Go("Viewport", trueVideo.transform).transform).transform;
-        var sub = Child<ScrollRect>(ui.m_PC_Page_TrueVideoSub.transform, "Scroll View");
-        sub.content = (RectTransform)Go("Content", Go("Viewport", sub.transform).transform).transform;
+        Child<ScrollRect>(ui.m_PC_Page_TrueVideo.transform, "Scroll View");
+        Child<ScrollRect>(ui.m_PC_Page_TrueVideoSub.transform, "Scroll View");
         Child<Text>(ui.m_PC_Page_TrueVideoSub.transform, "Text_Title");
         Child<Text>(ui.m_PC_Page_TrueVideoSub.transform, "Text_SubTitle");
         Child<Button>(ui.m_PC_Page_TrueVideoSub.transform, "Btn_Back");
@@ -335,6 +347,70 @@ public static class Scene
         register.m_Btn_Register_VerifyCode.onClick.AddListener(register.BtnEvent_Register_GetVerifyCode);
         register.m_Btn_Register_Register.onClick.AddListener(register.BtnEvent_Register_Submit);
         register.m_Btn_Register_Close.onClick.AddListener(register.BtnEvent_Register_Close);
+
+        // Pages: their titles and lists.
+        Into(ui, ui.m_PC_Page_TrueVideo, "m_Text_TrueVideoTitle", "m_Text_TrueVideoSubTitle");
+        Into(ui, ui.m_PC_Page_SingleTone, "m_Text_Title", "m_Text_SubTitle");
+        Into(ui, ui.m_PC_Page_FolderStyle, "m_Text_Title_Folder", "m_Text_SubTitle_Folder");
+        Into(ui, ui.m_PC_Page_FolderSub, "m_Text_Title_FolderSub", "m_Text_SubTitle_FolderSub");
+        Into(ui, ui.m_PC_Page_MainMenu, "m_ScrollRect_MainBtnContainer");
+        var drawers = Get<DrawerManager>();
+        drawers.m_DrawersParent = Child<ScrollRect>(ui.m_PC_Page_SingleTone.transform, "Scroll View");
+        drawers.m_DrawerSize = new Vector2(800, 80);
+        drawers.m_DrawerVerticalSpacing = 10;
+        drawers.m_DrawerChildSize = new Vector2(760, 60);
+        drawers.m_DrawerChildVerticalSpacing = 5;
+        var folders = Get<FolderManager>();
+        folders.m_FolderParent = Child<ScrollRect>(ui.m_PC_Page_FolderStyle.transform, "Scroll View");
+        folders.m_FolderSubParent = Child<ScrollRect>(ui.m_PC_Page_FolderSub.transform, "Scroll View");
+        foreach (var page in new[] { ui.m_PC_Page_SingleTone, ui.m_PC_Page_FolderStyle, ui.m_PC_Page_FolderSub, ui.m_PC_Page_TrueVideo })
+            Child<Button>(page.transform, "Btn_Back").onClick.AddListener(ui.BtnEvent_OpenPage_MainMenu);
+
+        // Picture panels.
+        Group(ui, "m_Panel_AnswerPicture", "m_Image_AnswerPicture", "m_Btn_AnswerPictureQuit");
+        ui.m_Btn_AnswerPictureQuit.onClick.AddListener(ui.BtnEvent_CloseAnswerPicturePanel);
+        var multi = Group(ui, "m_Panel_MultiPicture", "m_Text_PicturePanelTitle", "m_Image_MultiPicture", "m_LabelBtnParent", "m_PictureBackground", "m_ScrollRect_MultiPic");
+        Group(ui, "m_Panel_PictureBrowerControl", "m_Text_PicturePageNum", "m_Btn_PageTurnLeft", "m_Btn_PageTurnRight").transform.SetParent(multi.transform);
+        ui.m_Btn_PageTurnLeft.onClick.AddListener(ui.BtnEvent_PageLeft);
+        ui.m_Btn_PageTurnRight.onClick.AddListener(ui.BtnEvent_PageRight);
+        Child<Button>(multi.transform, "Btn_Close").onClick.AddListener(ui.BtnEvent_CloseMultiPicturePanel);
+        ((RectTransform)FillPrefab(ui, "m_Img_MultiPicPrefab").transform).sizeDelta = new Vector2(320, 240);
+
+        // Players: controls inside their menu, wired to their handlers; the audio player shows a spectrum.
+        var video = Get<VideoManager>();
+        var audio = Get<AudioManager>();
+        foreach (var player in new MonoBehaviour[] { video, audio })
+        {
+            FillField(player, player.GetType().GetField("m_MainMenu"), null, 0);
+            var menu = Hide(((RectTransform)player.GetType().GetField("m_MainMenu").GetValue(player)).gameObject);
+            Into(player, menu, "m_BtnPlay", "m_BtnPause", "m_BtnStop", "m_BtnMute", "m_BtnUnmute", "m_BtnRecord", "m_BtnRecordPlayback", "m_BtnRecordPlayStop",
+                "m_SliderPlayProgress", "m_TextSpeed", "m_TextCurPlayTime", "m_TextTotalPlayTime", "m_Text_CurPlayingMediaName");
+            bool isVideo = player == video;
+            Wire(player, "m_BtnPlay", isVideo ? "BtnEvent_PlayVideo" : "BtnEvent_PlayAudio");
+            Wire(player, "m_BtnPause", isVideo ? "BtnEvent_PauseVideo" : "BtnEvent_PauseAudio");
+            Wire(player, "m_BtnStop", "BtnEvent_StopVideo");
+            Wire(player, "m_BtnMute", "BtnEvent_Mute");
+            Wire(player, "m_BtnUnmute", "BtnEvent_Unmute");
+            Wire(player, "m_BtnRecord", "BtnEvent_Record");
+            Wire(player, "m_BtnRecordPlayback", "BtnEvent_RecordPlayback");
+            Wire(player, "m_BtnRecordPlayStop", "BtnEvent_RecordPlaybackStop");
+            Child<Button>(menu.transform, "Btn_Speed").onClick.AddPersistentListener(player, "BtnEvent_ChangeSpeed");
+            Child<Button>(menu.transform, "Btn_Close").onClick.AddPersistentListener(player, isVideo ? "BtnEvent_CloseVideo" : "BtnEvent_CloseAudio");
+        }
+        Into(video, video.m_MainMenu.gameObject, "m_LoadingCircle");
+        var ring = video.m_LoadingCircle.AddComponent<LoadingRingAnim>();
+        ring.m_LoadingRing = Child<Image>(video.m_LoadingCircle.transform, "Ring");
+        FillField(audio, typeof(AudioManager).GetField("m_AudioSource"), null, 0);
+        var spectrum = Go("Spectrum", audio.m_MainMenu).AddComponent<SpectrumDisplayHelper>();
+        spectrum.m_AudioSource = audio.m_AudioSource;
+        spectrum.m_DisplayUnitCount = 32;
+        spectrum.m_GroupParent = (RectTransform)Go("Bars", spectrum.transform).transform;
+        spectrum.m_GroupParent.sizeDelta = new Vector2(640, 100);
+        FillField(spectrum, typeof(SpectrumDisplayHelper).GetField("m_DisplayUnitPrefab"), null, 0);
+
+        // Update notice.
+        Group(Get<UpdateManager>(), "m_Panel_UpdateNotice", "m_Text_UpdateNotice", "m_Text_UpdateLog", "m_Slider_DownloadProgress", "m_Btn_Download", "m_Btn_Install");
+        Child<Button>(Get<UpdateManager>().m_Panel_UpdateNotice.transform, "Btn_Close").onClick.AddListener(() => Get<UpdateManager>().m_Panel_UpdateNotice.SetActive(false));
 
         // User centre: everything inside its container; each calendar cell is a button.
         var user = Get<UserCenter>();

@@ -54,7 +54,8 @@ public sealed class App
     public void WaitFor(Func<bool> condition, string what = "condition")
     {
         for (int i = 0; i < 600 && !condition(); i++) Host.Frame();
-        Assert.True(condition(), "timed out waiting for " + what);
+        Assert.True(condition(), "timed out waiting for " + what + "; notice: " + Notice());
+        Host.Frame();   // the user acts a frame later
     }
 
     public void WaitForNotice(string text) => WaitFor(() => Notice() == text, "notice " + text + " (now " + Notice() + ")");

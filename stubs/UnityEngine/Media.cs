@@ -17,10 +17,11 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
-        internal float[] m_Samples = new float[0];   // mono
+        internal float[] m_Samples = new float[0];   // mono; may be shorter than the clip, the rest is silence
         internal int m_Frequency = 44100;
+        internal int m_Length = -1;                   // samples, when longer than m_Samples
 
-        public float length => m_Frequency == 0 ? 0 : (float)m_Samples.Length / m_Frequency;
+        public float length => m_Frequency == 0 ? 0 : (float)Math.Max(m_Length, m_Samples.Length) / m_Frequency;
 
         internal float SampleAt(double seconds)
         {
@@ -187,11 +188,12 @@ namespace UnityEngine
         public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
         {
             s_Frequency = frequency; s_Loop = loop; s_LengthSamples = lengthSec * frequency;
-            var clip = new AudioClip { name = "Microphone", m_Frequency = frequency, m_Samples = new float[s_LengthSamples] };
+            var clip = new AudioClip { name = "Microphone", m_Frequency = frequency, m_Length = s_LengthSamples };
             if (devices.Length > 0)
             {
                 var source = AudioClip.Decode(System.IO.File.ReadAllBytes(File), "Microphone");
-                for (int i = 0; i < s_LengthSamples; i++) clip.m_Samples[i] = source.SampleAt((double)i / frequency);
+                clip.m_Samples = new float[Math.Min(s_LengthSamples, (int)(source.length * frequency))];
+                for (int i = 0; i < clip.m_Samples.Length; i++) clip.m_Samples[i] = source.SampleAt((double)i / frequency);
             }
             s_Clock.Restart();
             return clip;
