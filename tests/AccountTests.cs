@@ -138,4 +138,22 @@ public class AccountTests
         Accounts.LogIn(next, phone);
         Assert.Equal(1u, UserCenter.s_CurLearningData.LDT);
     }
+
+    [Fact]
+    public void LessonButtonsReverifyAndAChangedPasswordReturnsToLogin()
+    {
+        var (app, phone) = Accounts.LoggedIn();
+        app.Run("call UIManager.BtnEvent_OpenPage_SingleTone");
+        app.WaitFor(() => UnityEngine.Object.FindObjectsOfType<DrawerChild>().Length == 4, "lessons");
+        var lesson = UnityEngine.Object.FindObjectsOfType<DrawerChild>().First(c => c.m_VideoName != "0");
+        lesson.m_Btn_Answer.onClick.Invoke();
+        app.WaitFor(() => VideoManager.instance.m_VideoPlayer.isPlaying, "verified lesson plays");
+        app.Run("call VideoManager.BtnEvent_CloseVideo");
+
+        Accounts.ChangePasswordElsewhere(phone, "other77");
+        lesson.m_Btn_Answer.onClick.Invoke();
+        app.WaitForNotice("您的账号在其他地点登录");
+        Assert.True(UIManager.instance.m_PC_Page_Login.activeSelf);
+        Assert.False(VideoManager.instance.m_VideoPlayer.isPlaying);
+    }
 }

@@ -52,6 +52,23 @@ public static class Accounts
         app.Run("wait 0.05");
     }
 
+    /// <summary>Another device changes the password, speaking the protocol directly.</summary>
+    public static void ChangePasswordElsewhere(string phone, string password)
+    {
+        static string Enc(string s) => SecurityManager.MD5Encrypt(s, SecurityManager.c_Pss);
+        static string Send(string msg)
+        {
+            using var client = new System.Net.Sockets.TcpClient("127.0.0.1", GameServer.c_AccountPort);
+            var stream = client.GetStream();
+            var bytes = System.Text.Encoding.UTF8.GetBytes(msg);
+            stream.Write(bytes, 0, bytes.Length);
+            var buffer = new byte[1024];
+            return System.Text.Encoding.UTF8.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length));
+        }
+        Send(MsgData.RequestMsg_GetVerifyCode(Enc(phone)));
+        Assert.True(MsgData.GetResponseBool(Send(MsgData.RequestMsg_ChangePassword(Enc(phone), Enc(password), Enc(CodeFor(phone))))));
+    }
+
     /// <summary>A started app with a new account, logged in.</summary>
     public static (App app, string phone) LoggedIn()
     {
