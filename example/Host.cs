@@ -59,7 +59,7 @@ public class Host
     public string Execute(string line)
     {
         string output = Command(line);
-        if (!HasQuit && Regex.IsMatch(line, @"^\s*(click|type|set|call|mouse|key)\b")) Frame();
+        if (!HasQuit && Regex.IsMatch(line, @"^\s*(click|type|call|key)\b")) Frame();   // set and mouse belong to the drag whose handler follows
         return output;
     }
 

@@ -408,6 +408,34 @@ public static class Scene
         spectrum.m_GroupParent.sizeDelta = new Vector2(640, 100);
         FillField(spectrum, typeof(SpectrumDisplayHelper).GetField("m_DisplayUnitPrefab"), null, 0);
 
+        // Listen-and-sing drill panel.
+        var drill = Get<ListenAndSing>();
+        Group(drill, "m_ListenAndSingPanel", "m_Btn_PlayStandard", "m_Btn_Stop", "m_Btn_StartSing", "m_Btn_Close", "m_Text_ScoreTitle", "m_Text_Score", "m_Text_Notice");
+        drill.m_ListenAndSingPanel.gameObject.SetActive(false);
+        foreach (var hidden in new Component[] { drill.m_Btn_Stop, drill.m_Btn_StartSing, drill.m_Text_ScoreTitle }) hidden.gameObject.SetActive(false);
+
+        // Score view: the panel, its prefabs (parts hidden until a note or measure shows them) and sizes.
+        var notes = Get<DynamicNoteUIManager>();
+        ui.m_Canvas_DynamicNote = Add<Canvas>(notes.gameObject);
+        var root = Group(notes, "m_Panel_DynamicNoteRoot", "m_Text_MainTitle", "m_ScrollRect_Notes", "m_Btn_Play", "m_Btn_Pause", "m_Btn_StopPlay", "m_Btn_Sing",
+            "m_Btn_StopSinging", "m_Btn_Mute", "m_Btn_Unmute", "m_Btn_Quit", "m_Slider_PlayProgress", "m_Text_CurPlayTime", "m_Text_PlayWholeTime", "m_Panel_Figures");
+        notes.m_ScrollRect_Notes.sizeDelta = new Vector2(1200, 400);
+        Into(notes, notes.m_ScrollRect_Notes.gameObject, "m_NotesParent");
+        Into(notes, notes.m_NotesParent.gameObject, "m_PlayTimeLine");
+        foreach (var (field, handler) in new[] { ("m_Btn_Play", "BtnEvent_Play"), ("m_Btn_Pause", "BtnEvent_Pause"), ("m_Btn_StopPlay", "BtnEvent_StopPlay"),
+            ("m_Btn_Sing", "BtnEvent_Sing"), ("m_Btn_StopSinging", "BtnEvent_StopSing"), ("m_Btn_Mute", "BtnEvent_Mute"), ("m_Btn_Unmute", "BtnEvent_Unmute"), ("m_Btn_Quit", "BtnEvent_Quit") })
+            Wire(notes, field, handler);
+        notes.m_Btn_Unmute.gameObject.SetActive(false);
+        var measure = FillPrefab(notes, "m_MeasurePrefab").GetComponent<MeasureHelper>();
+        ((RectTransform)measure.transform).sizeDelta = new Vector2(400, 120);
+        ((RectTransform)measure.m_NotesParent).sizeDelta = new Vector2(360, 90);
+        foreach (var f in typeof(MeasureHelper).GetFields().Where(f => f.FieldType == typeof(GameObject) && f.Name != "m_Obj_MeasureEndLine"))
+            ((GameObject)f.GetValue(measure)).SetActive(false);
+        var note = FillPrefab(notes, "m_NotePrefab").GetComponent<NoteHelper>();
+        foreach (var f in typeof(NoteHelper).GetFields().Where(f => f.FieldType == typeof(GameObject) && !f.Name.Contains("Prefab")))
+            ((GameObject)f.GetValue(note)).SetActive(false);
+        note.m_TupletHelper.gameObject.SetActive(false);
+
         // Update notice.
         Group(Get<UpdateManager>(), "m_Panel_UpdateNotice", "m_Text_UpdateNotice", "m_Text_UpdateLog", "m_Slider_DownloadProgress", "m_Btn_Download", "m_Btn_Install");
         Child<Button>(Get<UpdateManager>().m_Panel_UpdateNotice.transform, "Btn_Close").onClick.AddListener(() => Get<UpdateManager>().m_Panel_UpdateNotice.SetActive(false));

@@ -22,16 +22,19 @@ public static class Accounts
     public static string NewPhone() => "1380000" + (s_Next++).ToString("0000");
 
     /// <summary>The last verification code the server printed for the phone.</summary>
-    public static string CodeFor(string phone) =>
-        Output.Select(l => Regex.Match(l, "verification code for " + phone + ": (\\d{6})")).Where(m => m.Success).Select(m => m.Groups[1].Value).LastOrDefault();
+    public static string CodeFor(string phone) => Codes(phone).LastOrDefault();
+
+    private static List<string> Codes(string phone) =>
+        Output.Select(l => Regex.Match(l, "verification code for " + phone + ": (\\d{6})")).Where(m => m.Success).Select(m => m.Groups[1].Value).ToList();
 
     /// <summary>Fills the register or change-password panel up to a received code.</summary>
     public static void FillPanel(App app, string phone, string password)
     {
         app.Run("type m_IF_Register_Phone " + phone);
         app.WaitFor(() => App.Get<UnityEngine.UI.Button>("RegisterManager/m_Panel_RegisterRoot/m_Btn_Register_VerifyCode").interactable, "phone check");
+        int before = Codes(phone).Count;
         app.Run("type m_IF_Register_Password " + password, "type m_IF_Register_PasswordRepeat " + password, "click m_Btn_Register_VerifyCode");
-        app.WaitFor(() => CodeFor(phone) != null, "code");
+        app.WaitFor(() => Codes(phone).Count > before, "code");
     }
 
     public static string Register(App app, string phone = null, string password = "secret1")

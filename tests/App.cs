@@ -50,10 +50,10 @@ public sealed class App
     public static string Text(string path) => Obj(path).GetComponent<Text>().text;
     public static T Get<T>(string path) where T : Component => Obj(path).GetComponent<T>();
 
-    /// <summary>Runs frames until the condition holds (at most 10 s of game time).</summary>
-    public void WaitFor(Func<bool> condition, string what = "condition")
+    /// <summary>Runs frames until the condition holds (at most <paramref name="seconds"/> of game time).</summary>
+    public void WaitFor(Func<bool> condition, string what = "condition", float seconds = 10)
     {
-        for (int i = 0; i < 600 && !condition(); i++) Host.Frame();
+        for (int i = 0; i < seconds * 60 && !condition(); i++) Host.Frame();
         Assert.True(condition(), "timed out waiting for " + what + "; notice: " + Notice());
         Host.Frame();   // the user acts a frame later
     }
