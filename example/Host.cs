@@ -145,6 +145,7 @@ public class Host
         return found;
     }
 
+    /// <summary>Runs a handler that the scene wires in the inspector (BtnEvent_*, TriggerEvent_*, EditEvent_*, On*).</summary>
     private static string Call(string rest)
     {
         var parts = rest.Split(' ', 2);
@@ -152,6 +153,8 @@ public class Host
         var all = SceneRoots().SelectMany(g => g.GetComponentsInChildren<MonoBehaviour>(true)).Where(c => c.GetType().Name == names[0]).ToList();
         var component = all.FirstOrDefault(c => c.gameObject.activeInHierarchy) ?? all.FirstOrDefault()
             ?? throw new ArgumentException("no component " + names[0]);
+        if (!Regex.IsMatch(names[1], "^(BtnEvent_|TriggerEvent_|EditEvent_|EndEditEvent_|On)"))
+            throw new ArgumentException(parts[0] + " is not a handler the scene wires");
         var method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
             .FirstOrDefault(m => m.Name == names[1] && m.GetParameters().Length == (parts.Length > 1 ? 1 : 0))
             ?? throw new ArgumentException("no public method " + parts[0]);

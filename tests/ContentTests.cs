@@ -21,8 +21,10 @@ public class ContentTests
         return Drawers();
     }
 
+    /// <summary>A user's tap, a moment after the last one (the app's requests share one socket).</summary>
     private static void Tap(App app, Button b)
     {
+        app.Run("wait 0.3");
         b.onClick.Invoke();
         app.Host.Frame();
     }

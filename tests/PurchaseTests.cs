@@ -11,6 +11,7 @@ public class PurchaseTests
     public void PanelPricesDiscountCodesAndPayingUnpaidThenPaid()
     {
         var (app, phone) = Accounts.LoggedIn();
+        app.Host.FrameSleepMs = 16;   // real time: the app gives the payment port 0.88 s to connect
         app.Run("click Btn_Main", "click Btn_UserCenter", "click m_UpdateVIP");
         Assert.True(App.Active("WeChatUIManager/Panel_WeChatPay"));
         Assert.Equal(("365元/年", "2680元/年"), (App.Text(c_Pay + "Text_Price_Sliver"), App.Text(c_Pay + "Text_Price_Golden")));
