@@ -47,7 +47,7 @@ public class LoginManager : MonoBehaviour
 
     public static Socket s_MySocket = null;                             // 服务通信套接字
 
-    // 使用前请查看外网和内网IP并修改；环境变量 SERVER_IP 优先
+    // 使用前请查看外网和内网IP并修改
     public static readonly string c_IPAddress = Environment.GetEnvironmentVariable("SERVER_IP") ?? "203.0.113.10";                 // 外网IP
     public const int c_Port = 13000;                                    // 端口号
 
