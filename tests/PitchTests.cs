@@ -82,12 +82,12 @@ public class PitchTests
         var n = ui.m_NoteHelperList;
         Assert.Equal(15, n.Count);   // the pickup's filler rest is not drawn
         Assert.True(n[2].m_Obj_BeamTop.activeSelf);                                          // beamed eighths
-        Assert.True(n[1].GetComponentsInChildren<Transform>().Any(t => t.name.StartsWith("m_SlurPrefab_Above")));   // slur
+        Assert.Contains(n[1].GetComponentsInChildren<Transform>(), t => t.name.StartsWith("m_SlurPrefab_Above"));   // slur
         Assert.True(n[5].m_TupletHelper.gameObject.activeSelf);                              // triplet
         Assert.True(n[13].m_Tie_Above.activeSelf);                                           // tie across the bar
         Assert.True(n[8].m_Dot.activeSelf && n[9].m_Obj_BeamMiddle.activeSelf);             // dotted note, sixteenths
-        Assert.True(n[11].transform.Cast<Transform>().Any(t => t.name == "m_SingleLinePrefab")); // C4 below the staff
-        Assert.True(n[13].transform.Cast<Transform>().Any(t => t.name == "m_SingleLinePrefab")); // A5 above it
+        Assert.Contains(n[11].transform.Cast<Transform>(), t => t.name == "m_SingleLinePrefab"); // C4 below the staff
+        Assert.Contains(n[13].transform.Cast<Transform>(), t => t.name == "m_SingleLinePrefab"); // A5 above it
         Assert.Equal("00:11", ui.m_Text_PlayWholeTime.text);
 
         const string panel = "DynamicNoteUIManager/m_Panel_DynamicNoteRoot/";
