@@ -49,7 +49,6 @@ public static class Scene
         weChat.AddComponent<WeChatComponent>();
         roots.Add(weChat);
 
-        SetInspectorValues(roots);
         LayOutPanels(roots);
         foreach (var root in roots)
             foreach (var c in root.GetComponentsInChildren<MonoBehaviour>(true).ToList()) Fill(c, 0);
@@ -290,8 +289,8 @@ public static class Scene
         return canvas;
     }
 
-    /// <summary>Values the inspector would hold.</summary>
-    private static void SetInspectorValues(List<GameObject> roots)
+    /// <summary>Panels whose texts and buttons belong inside them, their wiring, and the values the inspector would hold.</summary>
+    private static void LayOutPanels(List<GameObject> roots)
     {
         T Get<T>() where T : Component => roots.Select(r => r.GetComponent<T>()).First(c => c != null);
         var piano = Get<PianoKeyboardUIManager>();
@@ -308,12 +307,6 @@ public static class Scene
         s_KeyboardButton.onClick.AddListener(piano.BtnEvent_OpenKeyboardPanel);
         piano.m_WhiteKey_Prefab = Key("WhiteKey", "Text_WhiteKey");
         piano.m_BlackKey_Prefab = Key("BlackKey", "Text_BlackKey");
-    }
-
-    /// <summary>Panels whose texts and buttons belong inside them.</summary>
-    private static void LayOutPanels(List<GameObject> roots)
-    {
-        T Get<T>() where T : Component => roots.Select(r => r.GetComponent<T>()).First(c => c != null);
         var notice = Get<NoticeManager>();
         Group(notice, "m_Panel_Type1", "m_Text_Notice_Type1", "m_Text_OneBtn", "m_Btn_Confirm_OneBtn");
         Group(notice, "m_Panel_Type2", "m_Text_Notice_Type2");
