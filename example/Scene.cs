@@ -87,10 +87,8 @@ public static class Scene
     /// <summary>Lays out a panel field with the named fields inside it (the rest are filled generically).</summary>
     private static GameObject Group(Component c, string panelField, params string[] fields)
     {
-        var type = c.GetType();
-        FieldInfo Field(string name) => type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-        FillField(c, Field(panelField), null, 0);
-        var panel = Field(panelField).GetValue(c) is Component pc ? pc.gameObject : (GameObject)Field(panelField).GetValue(c);
+        FillField(c, Field(c, panelField), null, 0);
+        var panel = Field(c, panelField).GetValue(c) is Component pc ? pc.gameObject : (GameObject)Field(c, panelField).GetValue(c);
         Into(c, panel, fields);
         return panel;
     }
@@ -98,19 +96,19 @@ public static class Scene
     /// <summary>The prefab a field holds, filled now.</summary>
     private static GameObject FillPrefab(Component c, string field)
     {
-        var f = c.GetType().GetField(field);
+        var f = Field(c, field);
         FillField(c, f, null, 0);
         return ((Component)f.GetValue(c)).gameObject;
     }
 
     /// <summary>Wires a button field to a public handler, as the inspector does.</summary>
     private static void Wire(Component c, string buttonField, string handler) =>
-        ((Button)c.GetType().GetField(buttonField).GetValue(c)).onClick.AddPersistentListener(c, handler);
+        ((Button)Field(c, buttonField).GetValue(c)).onClick.AddPersistentListener(c, handler);
 
     /// <summary>Fills the named fields with children of <paramref name="parent"/>.</summary>
     private static void Into(Component c, GameObject parent, params string[] fields)
     {
-        foreach (var name in fields) FillField(c, c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic), parent.transform, 0);
+        foreach (var name in fields) FillField(c, Field(c, name), parent.transform, 0);
     }
 
     private static bool Hidden(string fieldName) => fieldName.Contains("Panel") || fieldName.Contains("ContainerRoot") || fieldName.Contains("Lock");
@@ -139,8 +137,11 @@ public static class Scene
 
     private static GameObject Hide(GameObject go) { go.SetActive(false); return go; }
 
-    private static void Set(object target, string field, object value) =>
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+    /// <summary>A field of a component, public or serialized private.</summary>
+    private static FieldInfo Field(object target, string name) =>
+        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+
+    private static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
 
     // ---- hand-built layouts ----
 
@@ -374,8 +375,8 @@ public static class Scene
         var audio = Get<AudioManager>();
         foreach (var player in new MonoBehaviour[] { video, audio })
         {
-            FillField(player, player.GetType().GetField("m_MainMenu"), null, 0);
-            var menu = Hide(((RectTransform)player.GetType().GetField("m_MainMenu").GetValue(player)).gameObject);
+            FillField(player, Field(player, "m_MainMenu"), null, 0);
+            var menu = Hide(((RectTransform)Field(player, "m_MainMenu").GetValue(player)).gameObject);
             Into(player, menu, "m_BtnPlay", "m_BtnPause", "m_BtnStop", "m_BtnMute", "m_BtnUnmute", "m_BtnRecord", "m_BtnRecordPlayback", "m_BtnRecordPlayStop",
                 "m_SliderPlayProgress", "m_TextSpeed", "m_TextCurPlayTime", "m_TextTotalPlayTime", "m_Text_CurPlayingMediaName");
             bool isVideo = player == video;
@@ -393,13 +394,13 @@ public static class Scene
         Into(video, video.m_MainMenu.gameObject, "m_LoadingCircle");
         var ring = video.m_LoadingCircle.AddComponent<LoadingRingAnim>();
         ring.m_LoadingRing = Child<Image>(video.m_LoadingCircle.transform, "Ring");
-        FillField(audio, typeof(AudioManager).GetField("m_AudioSource"), null, 0);
+        FillField(audio, Field(audio, "m_AudioSource"), null, 0);
         var spectrum = Go("Spectrum", audio.m_MainMenu).AddComponent<SpectrumDisplayHelper>();
         spectrum.m_AudioSource = audio.m_AudioSource;
         spectrum.m_DisplayUnitCount = 32;
         spectrum.m_GroupParent = (RectTransform)Go("Bars", spectrum.transform).transform;
         spectrum.m_GroupParent.sizeDelta = new Vector2(640, 100);
-        FillField(spectrum, typeof(SpectrumDisplayHelper).GetField("m_DisplayUnitPrefab"), null, 0);
+        FillField(spectrum, Field(spectrum, "m_DisplayUnitPrefab"), null, 0);
 
         // Listen-and-sing drill panel.
         var drill = Get<ListenAndSing>();
