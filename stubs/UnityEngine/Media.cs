@@ -220,11 +220,16 @@ namespace UnityEngine
             return Path.Combine(mirror, uri.Host, Uri.UnescapeDataString(uri.AbsolutePath).TrimStart('/'));
         }
 
+        /// <summary>The local file a URL reads from (its WEB_MIRROR copy, or the path itself), or null for HTTP.</summary>
+        internal static string LocalPath(string url) => MirrorPath(url) ?? (File.Exists(url) ? url : null);
+
+        internal static byte[] ReadLocal(string path) => File.Exists(path) ? File.ReadAllBytes(path) : null;
+
         /// <summary>Bytes of a URL (or file path); null when missing.</summary>
         internal static byte[] ReadNow(string url)
         {
-            string path = MirrorPath(url) ?? (File.Exists(url) ? url : null);
-            if (path != null) return File.Exists(path) ? File.ReadAllBytes(path) : null;
+            string path = LocalPath(url);
+            if (path != null) return ReadLocal(path);
             try { return Http.GetByteArrayAsync(url).GetAwaiter().GetResult(); } catch { return null; }
         }
 
@@ -280,9 +285,9 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var op = new UnityWebRequestAsyncOperation { m_IsDone = () => isDone };
-            string mirror = WebSource.MirrorPath(url);
-            if (mirror != null || File.Exists(url))
-                Finish(File.Exists(mirror ?? url) ? File.ReadAllBytes(mirror ?? url) : null, 404, null);
+            string local = WebSource.LocalPath(url);
+            if (local != null)
+                Finish(WebSource.ReadLocal(local), 404, null);
             else
                 Task.Run(async () =>
                 {
