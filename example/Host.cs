@@ -50,7 +50,7 @@ public class Host
     }
 
     /// <summary>Runs frames for this much game time, or until the program quits.</summary>
-    public void Wait(float seconds)
+    private void Wait(float seconds)
     {
         for (int i = 0; i < Math.Ceiling(seconds / c_FrameSeconds) && !HasQuit; i++) Frame();
     }
@@ -123,21 +123,32 @@ public class Host
             foreach (var g in Walk(child.gameObject)) yield return g;
     }
 
-    public static string PathOf(GameObject go) =>
-        go.transform.parent == null ? go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name;
+    /// <summary>An object's name; the second and later siblings that share it get "#2", "#3"...</summary>
+    private static string NameOf(GameObject go)
+    {
+        if (go.transform.parent == null) return go.name;
+        int n = go.transform.parent.Cast<Transform>().TakeWhile(t => t != go.transform).Count(t => t.name == go.name) + 1;
+        return n > 1 ? go.name + "#" + n : go.name;
+    }
+
+    private static string PathOf(GameObject go) =>
+        go.transform.parent == null ? go.name : PathOf(go.transform.parent.gameObject) + "/" + NameOf(go);
 
     /// <summary>An active object by its path from a root, or by a name that only one active object has.</summary>
-    public static GameObject Resolve(string path)
+    private static GameObject Resolve(string path)
     {
         GameObject found;
         if (path.Contains('/'))
         {
-            var parts = path.Split('/', 2);
-            found = SceneRoots().FirstOrDefault(r => r.name == parts[0])?.transform.Find(parts[1])?.gameObject;
+            var parts = path.Split('/');
+            var t = SceneRoots().FirstOrDefault(r => r.name == parts[0])?.transform;
+            foreach (var part in parts.Skip(1))
+                t = t?.Cast<Transform>().FirstOrDefault(c => NameOf(c.gameObject) == part);
+            found = t?.gameObject;
         }
         else
         {
-            var matches = SceneRoots().SelectMany(Walk).Where(g => g.name == path && g.activeInHierarchy).ToList();
+            var matches = SceneRoots().SelectMany(Walk).Where(g => NameOf(g) == path && g.activeInHierarchy).ToList();
             if (matches.Count > 1) throw new ArgumentException(path + " is ambiguous: " + string.Join(", ", matches.Select(PathOf)));
             found = matches.FirstOrDefault();
         }
@@ -163,8 +174,8 @@ public class Host
         return "";
     }
 
-    /// <summary>Each active object under the path that shows text, a value or a sprite, one a line.</summary>
-    public static string Show(string path)
+    /// <summary>Each active object under the path that shows text, a value, a button, a sprite or plays a clip, one a line.</summary>
+    private static string Show(string path)
     {
         var sb = new StringBuilder();
         var roots = string.IsNullOrEmpty(path) ? SceneRoots() : new[] { Resolve(path) };
@@ -176,7 +187,11 @@ public class Host
             if (go.GetComponent<InputField>() is InputField input) sb.Append(p).Append(" = \"").Append(input.text).AppendLine("\"");
             if (go.GetComponent<Slider>() is Slider slider) sb.Append(p).Append(" = ").AppendLine(slider.value.ToString(CultureInfo.InvariantCulture));
             if (go.GetComponent<Toggle>() is Toggle toggle) sb.Append(p).Append(" = ").AppendLine(toggle.isOn ? "on" : "off");
-            if (go.GetComponent<Image>() is Image image && image.sprite != null) sb.Append(p).Append(" [").Append(image.sprite.name).AppendLine("]");
+            if (go.GetComponent<Button>() is Button button) sb.Append(p).AppendLine(button.interactable ? " (button)" : " (button, not interactable)");
+            if (go.GetComponent<AudioSource>() is AudioSource source && source.isPlaying)
+                sb.Append(p).Append(" (playing ").Append(source.clip.name).AppendLine(source.mute ? ", muted)" : ")");
+            if (go.GetComponent<Image>() is Image image && image.sprite != null)
+                sb.Append(p).Append(" [").Append((image.sprite.name + " " + image.sprite.rect.width + "x" + image.sprite.rect.height).Trim()).AppendLine("]");
         }
         return sb.ToString();
     }

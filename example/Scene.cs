@@ -115,7 +115,7 @@ public static class Scene
 
     // ---- helpers ----
 
-    public static GameObject Go(string name, Transform parent = null)
+    private static GameObject Go(string name, Transform parent = null)
     {
         var go = new GameObject(name);
         if (parent != null) go.transform.SetParent(parent);
@@ -123,7 +123,7 @@ public static class Scene
     }
 
     /// <summary>Adds a component; selectables get the Image they draw with, as Unity's UI objects have.</summary>
-    public static Component Add(GameObject go, Type type)
+    private static Component Add(GameObject go, Type type)
     {
         if (typeof(Selectable).IsAssignableFrom(type) && go.GetComponent<Image>() == null) go.AddComponent<Image>();
         var c = go.AddComponent(type);
@@ -131,7 +131,7 @@ public static class Scene
         return c;
     }
 
-    public static T Add<T>(GameObject go) where T : Component => (T)Add(go, typeof(T));
+    private static T Add<T>(GameObject go) where T : Component => (T)Add(go, typeof(T));
 
     private static T Child<T>(Transform parent, string name) where T : Component => Add<T>(Go(name, parent));
 
@@ -314,6 +314,8 @@ public static class Scene
         Group(notice, "m_Panel_Type3", "m_Text_Notice_Type3", "m_Text_BtnConfirm", "m_Text_BtnCancel", "m_Btn_Confirm_TwoBtn", "m_Btn_Cancel_TwoBtn");
         Group(notice, "m_Panel_Type4", "m_Text_Notice_Type4", "m_Text_CountDown_Type4");
         var ui = Get<UIManager>();
+        Group(Get<PrivacyPolicyHandler>(), "m_Panel_Content", "m_Text_PolicyContent", "m_ScrollRect_Content", "m_Btn_Agree", "m_Btn_Disagree");
+        Group(Get<UserAgreementHandler>(), "m_Panel_Content", "m_Text_AgreementContent", "m_ScrollRect_Content", "m_Btn_Agree", "m_Btn_Disagree");
 
         // The payment panel the app opens is the WeChat panel.
         ui.m_Panel_WXPay = Hide(Get<WeChatUIManager>().transform.Find("Panel_WeChatPay").gameObject);
@@ -354,6 +356,8 @@ public static class Scene
         drawers.m_DrawerVerticalSpacing = 10;
         drawers.m_DrawerChildSize = new Vector2(760, 60);
         drawers.m_DrawerChildVerticalSpacing = 5;
+        // Lesson rows: the score-view button starts hidden; the loaders that offer it show it.
+        FillPrefab(drawers, "m_DrawerChildPrefab").GetComponent<DrawerChild>().m_Btn_ListenAndSingWithDynamicNote.gameObject.SetActive(false);
         var folders = Get<FolderManager>();
         folders.m_FolderParent = Child<ScrollRect>(ui.m_PC_Page_FolderStyle.transform, "Scroll View");
         folders.m_FolderSubParent = Child<ScrollRect>(ui.m_PC_Page_FolderSub.transform, "Scroll View");

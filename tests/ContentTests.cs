@@ -44,9 +44,10 @@ public class ContentTests
         app.Run("click TrueVideoFolder[音乐会客厅第2集]");
         Assert.True(UIManager.instance.m_PC_Page_TrueVideoSub.activeSelf);
         Assert.Equal("音乐会客厅第2集", App.Text("Canvas_UI/Panel_UI_PC/Page_PC_TrueVideoSub/Text_Title"));
-        var containers = App.Obj("Canvas_UI/Panel_UI_PC/Page_PC_TrueVideoSub/Scroll View/Viewport/Content").GetComponentsInChildren<VideoContainerHandler>();
-        Assert.Equal(new[] { "第1节", "第2节" }, containers.Select(c => c.transform.Find("Text_Title").GetComponent<Text>().text));
-        Tap(app, containers[1].VideoBtn);
+        string shown = app.Run("show Canvas_UI/Panel_UI_PC/Page_PC_TrueVideoSub/Scroll View/Viewport/Content");
+        Assert.Contains("/VideoContainer[音乐会客厅第2集]/Text_Title: 第1节", shown);
+        Assert.Contains("/VideoContainer[音乐会客厅第2集]#2/Text_Title: 第2节", shown);
+        app.Run("wait 0.3", "click VideoContainer[音乐会客厅第2集]#2");
         var player = VideoManager.instance.m_VideoPlayer;
         app.WaitFor(() => player.isPlaying, "video playing");
         Assert.EndsWith("/Mp4s/Clairaudience/lesson_video.mp4", player.url);
@@ -109,7 +110,7 @@ public class ContentTests
         Tap(app, video.m_Btn_Answer_Picture);
         app.WaitFor(() => UIManager.instance.m_Image_MultiPicture.sprite != null && App.Notice() == null, "answer picture");
         Assert.True(UIManager.instance.m_Panel_MultiPicture.activeSelf);
-        Assert.Equal(200, UIManager.instance.m_Image_MultiPicture.sprite.texture.width);
+        Assert.Contains("/m_Image_MultiPicture [200x", app.Run("show"));
     }
 
     [Fact]
@@ -189,7 +190,7 @@ public class ContentTests
         var image = UIManager.instance.m_Image_MultiPicture;
         Tap(app, Lesson("理论单图").m_Btn_Answer_Picture);
         app.WaitFor(() => image.sprite != null && App.Notice() == null, "single picture");
-        Assert.Equal(320, image.sprite.texture.width);
+        Assert.Contains("/m_Image_MultiPicture [320x", app.Run("show"));
 
         Tap(app, Lesson("理论标签图").m_Btn_Answer_Picture);
         app.WaitFor(() => image.sprite != null && image.sprite.texture.width == 330 && App.Notice() == null, "first label's picture");

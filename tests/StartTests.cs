@@ -10,15 +10,11 @@ public class StartTests
     public void FirstStartShowsPolicyThenAgreementAndAgreeingClosesThem()
     {
         var app = new App();
-        app.Run("wait 0.2");
-        Assert.True(App.Active("PrivacyPolicyHandler/m_Panel_Content"));
-        Assert.StartsWith("隐私政策", App.Text("PrivacyPolicyHandler/m_Text_PolicyContent"));
-        app.Run("click PrivacyPolicyHandler/m_Btn_Agree", "wait 0.2");
-        Assert.False(App.Active("PrivacyPolicyHandler/m_Panel_Content"));
-        Assert.True(App.Active("UserAgreementHandler/m_Panel_Content"));
-        Assert.StartsWith("用户协议", App.Text("UserAgreementHandler/m_Text_AgreementContent"));
-        app.Run("click UserAgreementHandler/m_Btn_Agree", "wait 0.1");
-        Assert.False(App.Active("UserAgreementHandler/m_Panel_Content"));
+        Assert.Contains("PrivacyPolicyHandler/m_Panel_Content/m_Text_PolicyContent: 隐私政策", app.Run("wait 0.2", "show"));
+        string shown = app.Run("click PrivacyPolicyHandler/m_Panel_Content/m_Btn_Agree", "wait 0.2", "show");
+        Assert.DoesNotContain("PrivacyPolicyHandler/m_Panel_Content", shown);
+        Assert.Contains("UserAgreementHandler/m_Panel_Content/m_Text_AgreementContent: 用户协议", shown);
+        Assert.DoesNotContain("m_Panel_Content", app.Run("click UserAgreementHandler/m_Panel_Content/m_Btn_Agree", "wait 0.1", "show"));
         Assert.False(app.Host.HasQuit);
     }
 
@@ -26,7 +22,7 @@ public class StartTests
     public void DisagreeingQuitsAndASavedAccountSkipsThePolicy()
     {
         var app = new App();
-        app.Run("wait 0.2", "click PrivacyPolicyHandler/m_Btn_Disagree");
+        app.Run("wait 0.2", "click PrivacyPolicyHandler/m_Panel_Content/m_Btn_Disagree");
         Assert.True(app.Host.HasQuit);
 
         PlayerPrefs.SetString(MainManager.c_UserAccount, "13800000000");
@@ -114,15 +110,15 @@ public class StartTests
         var other = new GameObject("Other").AddComponent<AudioSource>();
         app.Run("click Btn_Start");
         Assert.True(other.mute);
-        var clicks = new System.Collections.Generic.List<string>();
-        for (int i = 0; i < 120; i++)
+        var heard = new System.Collections.Generic.List<string>();
+        for (int i = 0, last = 0; i < 120; i++)
         {
             app.Host.Frame();
-            foreach (var s in Object.FindObjectsOfType<AudioSource>())
-                if (s.name == "Sound Obj " && !clicks.Contains(s.GetHashCode() + s.clip.name)) clicks.Add(s.GetHashCode() + s.clip.name);
+            var click = System.Text.RegularExpressions.Regex.Match(app.Run("show"), @"Sound Obj  \(playing Click_(\d)\)");
+            if (click.Success && last == 0) heard.Add(click.Groups[1].Value);
+            last = click.Success ? 1 : 0;
         }
-        var names = clicks.Select(k => k.EndsWith("Click_1") ? 1 : 2).ToList();
-        Assert.Equal(new[] { 1, 2, 2, 1 }, names.Take(4));   // two beats a second at 120, the first of each bar with the first sound
+        Assert.Equal(new[] { "1", "2", "2", "1" }, heard.Take(4));   // two beats a second at 120, the first of each bar with the first sound
         app.Run("click Btn_Pause");
         Assert.False(other.mute);
         Assert.False(c.metrState);
@@ -137,8 +133,8 @@ public class StartTests
         app.Run("click Btn_Main", "click Btn_Standard");
         Assert.True(App.Active("Canvas_Standard/Btn_PlayStandard"));
         app.Run("click Btn_PlayStandard", "wait 0.2");
+        Assert.Contains("Canvas_Standard/Btn_PlayStandard/AudioSource (playing La)", app.Run("show Canvas_Standard"));
         var source = App.Get<AudioSource>("Canvas_Standard/Btn_PlayStandard/AudioSource");
-        Assert.Equal("La", source.clip.name);
         Assert.InRange(source.clip.length, 0.9f, 1.2f);
         Assert.InRange(source.time, 0.1f, 0.9f);
         app.Run("click Btn_Main", "click Btn_Standard");
@@ -155,9 +151,7 @@ public class StartTests
         Assert.Equal(20, App.Obj(keys + "BlackKeys").transform.Cast<Transform>().Count());
         Assert.Equal("c1", App.Text(keys + "WhiteKeys/WhiteKey[c_1]/Text_WhiteKey"));
         Assert.Equal("#F2", App.Text(keys + "BlackKeys/BlackKey[#F2]/Text_BlackKey"));
-        app.Run("click WhiteKey[c_1]");
-        var tone = PianoKeyboardUIManager.instance.m_ToneObjParent.GetComponentInChildren<AudioSource>();
-        Assert.Equal("one_c_quarter", tone.clip.name);
+        Assert.Matches(@"\(playing one_c_quarter\)", app.Run("click WhiteKey[c_1]", "show"));
         app.Run("click Btn_ShowKeyName");
         Assert.False(App.Get<UnityEngine.UI.Text>(keys + "WhiteKeys/WhiteKey[c_1]/Text_WhiteKey").enabled);
         app.Run("click Btn_ShowKeyName");

@@ -115,6 +115,8 @@ namespace UnityEngine
             set => m_Time = clip == null ? 0 : Mathf.Clamp(value, 0, clip.length);
         }
 
+        public bool isPlaying => m_Playing;
+
         public void Play() { if (clip != null) m_Playing = true; }
         public void Pause() => m_Playing = false;
         public void Stop() { m_Playing = false; m_Time = 0; }
