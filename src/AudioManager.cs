@@ -308,8 +308,10 @@ public class AudioManager : MonoBehaviour
         HideMainMenu();
         m_AudioSource.Stop();
 
-        // The index is reset, but pitch and label keep the previous speed until the next change.
+        // The speed, its pitch and its label are reset.
         m_SpeedIndex = 0;
+        m_AudioSource.pitch = m_SpeedList[m_SpeedIndex];
+        m_TextSpeed.text = m_SpeedList[m_SpeedIndex].ToString() + "x";
 
         m_AudioSource.time = 0;
         m_CurPlayTime = 0;

@@ -45,14 +45,9 @@ public class Calendar : MonoBehaviour {
     /// 生成日期列表
     /// </summary>
     public void InitDates() {
-        // Runs only once. A second call returns early, so the 42 cells are never created twice.
-        if (m_DateHelperList.Count > 0)
-            return;
-
-        m_DateHelperList = new List<DateHelper>();
-
-        // 6 weeks × 7 days = 42 cells, enough for any month whatever weekday it starts on.
-        for (int _index = 0; _index < 42; _index++) {
+        // 6 weeks × 7 days = 42 cells, enough for any month whatever weekday it starts on. They are
+        // created on the first call only; the dates, marks and today's selection are set on every call.
+        for (int _index = m_DateHelperList.Count; _index < 42; _index++) {
             //一个日期42格，得引用42个子物体
             var _instance = Instantiate(m_DateHelperPrefab);
             _instance.name = _instance.name.Replace("(Clone)", "_" + _index);

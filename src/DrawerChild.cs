@@ -151,6 +151,7 @@ public class DrawerChild : MonoBehaviour
                             }
                             UIManager.instance.m_MultiPicComList.Clear();                           //清空图片元素容器
                             UIManager.instance.m_ScrollRect_MultiPic.horizontalNormalizedPosition = 0f;//截图控件的滚动条位置设置为面板左侧
+                            UIManager.instance.m_CurPosX = UIManager.instance.m_TargetPosX = 0;
 
                             List<string> tmpPictureNameList = new List<string>(m_PictureName.Split(';'));//多图名列表
                             DataManager.LoadMultiSprite(tmpPictureNameList, (List<Sprite> spriteList) =>

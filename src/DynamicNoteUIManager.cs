@@ -147,6 +147,7 @@ public class DynamicNoteUIManager : MonoBehaviour
         if (isPlaying && curPlayTime >= curPlayWholeTime)
         {
             BtnEvent_StopPlay();
+            DynamicNoteManager.instance.m_IsGetSingData = false;
 
             if (OnSingFinishedEvent != null)
             {

@@ -28,6 +28,7 @@ public class LoginManager : MonoBehaviour
                 }
 
                 UIManager.OpenPage(UIManager.instance.m_PC_Page_Login);
+                UserCenter.instance.StopAllCoroutines();
 
                 VideoManager.instance.BtnEvent_CloseVideo();
                 VideoManager.instance.m_VideoPlayer.Stop();
@@ -246,7 +247,7 @@ public class LoginManager : MonoBehaviour
                     {
                         UserCenter.s_CurLearningData = new LearningData();
                         UserCenter.s_CurLearningData.Date = DateTime.Now;
-                        UserCenter.s_LearningDataList.Add(UserCenter.s_CurLearningData);
+                        UserCenter.s_LearningDataList = new List<LearningData> { UserCenter.s_CurLearningData };
                     }
                     else
                     {

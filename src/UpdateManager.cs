@@ -97,6 +97,7 @@ public class UpdateManager : MonoBehaviour
         var curVersionStr = Application.version;
         DataManager.DownloadFileString("https://downloads.example/apk/Clairaudience/Clairaudience_RemoteVersion_WX", (remoteVersionStr) =>
         {
+            NoticeManager.Close();
             if (System.Version.TryParse(curVersionStr, out var curVersion))
             {
                 if (System.Version.TryParse(remoteVersionStr, out var remoteVersion))
@@ -116,7 +117,6 @@ public class UpdateManager : MonoBehaviour
             {
                 NoticeManager.Show("获取本地版本号失败", NoticeType.Type_1);
             }
-            NoticeManager.Close();
         });
     }
 }

@@ -358,6 +358,8 @@ public class VideoManager : MonoBehaviour
         RecoverAllAudioSources();
         instance.m_VideoPlayer.Stop();
         m_SpeedIndex = 0;
+        m_VideoPlayer.playbackSpeed = m_SpeedList[m_SpeedIndex];
+        m_TextSpeed.text = m_SpeedList[m_SpeedIndex].ToString() + "x";
         instance.m_MainScreen.gameObject.SetActive(false);
         m_VideoPlayer.time = 0;
         m_CurPlayTime = 0;

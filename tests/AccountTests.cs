@@ -102,6 +102,8 @@ public class AccountTests
         Assert.True(UIManager.instance.m_PC_Page_Login.activeSelf);
         Assert.False(UIManager.instance.m_PC_Page_MainMenu.activeSelf);
         Assert.False(LoginManager.instance.IsLogined);
+        app.Run("wait 61");
+        Assert.Equal(0u, UserCenter.s_CurLearningData.LDT);   // the minute timers stopped with the logout
     }
 
     [Fact]
@@ -126,12 +128,19 @@ public class AccountTests
         Assert.Equal(DateTime.Today.AddMonths(1).Month.ToString(), App.Text(uc + "m_Calendar/m_Text_Month"));
         Assert.DoesNotContain(cal.m_DateHelperList, h => h.m_SignInMark.activeSelf);
         app.Run("click Btn_PreviousMonth");
-        app.Run("click " + cal.m_DateHelperList.First(h => h.m_Text_Date.text == "1").name);
-        Assert.StartsWith($"{DateTime.Today.Year}年{DateTime.Today.Month}月1日", App.Text(uc + "m_Calendar/m_Text_TaskDateTitle"));
+        var other = cal.m_DateHelperList.First(h => h.m_Text_Date.text != "" && h.MyDate != DateTime.Today);
+        app.Run("click " + other.name);
+        Assert.StartsWith($"{other.MyDate.Year}年{other.MyDate.Month}月{other.MyDate.Day}日", App.Text(uc + "m_Calendar/m_Text_TaskDateTitle"));
 
         app.Run("wait 61");
         app.WaitFor(() => Accounts.Server.Lookup(phone).data.Contains("\"LDT\":1"), "minutes saved on the server");
         Assert.Equal("1", App.Text(uc + "m_Text_LearnedTimeToday"));
+
+        // Back to login and in as another account: its own records, today selected again.
+        app.Run("call UIManager.BtnEvent_BackToLogin", "click m_Btn_Confirm_TwoBtn");
+        Accounts.LogIn(app, Accounts.Register(app));
+        Assert.Equal("1", App.Text(uc + "m_Text_SignInCount"));
+        Assert.Same(today, cal.m_CurSelectedHelper);
 
         var next = new App();
         next.Run("wait 0.1");

@@ -16,9 +16,9 @@ public sealed class App
 
     static App() => Environment.SetEnvironmentVariable("SERVER_IP", "127.0.0.1");
 
-    public App(string data = null)
+    public App(string data = null, string mirror = null)
     {
-        Environment.SetEnvironmentVariable("WEB_MIRROR", Path.Combine(Root, "webroot"));
+        Environment.SetEnvironmentVariable("WEB_MIRROR", mirror ?? Path.Combine(Root, "webroot"));
         Data = data ?? Directory.CreateTempSubdirectory("app").FullName;
         // A new process would start with these empty.
         UserCenter.s_LearningDataList = new System.Collections.Generic.List<LearningData>();

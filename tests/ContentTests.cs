@@ -72,9 +72,9 @@ public class ContentTests
     public void DictationDrawersFoldLockAndPlayVideoAudioAndPictures()
     {
         var (app, _) = Accounts.LoggedIn();
-        foreach (var handler in new[] { "BtnEvent_OpenPage_Interval", "BtnEvent_OpenPage_Chord", "BtnEvent_OpenPage_Beat", "BtnEvent_OpenPage_Melody" })
-            Open(app, handler, 2);
-        var d = Open(app, "BtnEvent_OpenPage_SingleTone", 2);
+        foreach (var handler in new[] { "BtnEvent_OpenPage_Interval", "BtnEvent_OpenPage_Chord", "BtnEvent_OpenPage_Beat", "BtnEvent_OpenPage_Melody", "BtnEvent_OpenPage_SingleTone" })
+            Assert.DoesNotContain(Open(app, handler, 2).SelectMany(x => x.m_DrawerChildList), c => Shows(c, c.m_Btn_Answer) && c.m_VideoName == "0");
+        var d = Drawers();
         Assert.Equal("单音", UIManager.instance.m_Text_Title.text);
         float below = d[1].transform.localPosition.y;
         Tap(app, d[0].m_Btn_DrawerSelf);
@@ -99,13 +99,7 @@ public class ContentTests
         Assert.True(VideoManager.instance.m_MainScreen.gameObject.activeSelf);
         app.Run("call VideoManager.BtnEvent_CloseVideo");
 
-        var audio = Lesson("单音1-2");
-        Assert.False(Shows(audio, audio.m_Btn_Answer_Picture));
-        Tap(app, audio.m_Btn_Listen);
-        app.WaitFor(() => AudioManager.instance.m_AudioSource.time > 0, "listen audio");
-        Assert.Equal("lesson_audio", AudioManager.instance.m_AudioSource.clip.name);
-        Assert.Equal("单音1-2", App.Text("AudioManager/m_MainMenu/m_Text_CurPlayingMediaName"));
-        app.Run("call AudioManager.BtnEvent_CloseAudio");
+        Assert.False(Shows(Lesson("单音1-2"), Lesson("单音1-2").m_Btn_Answer_Picture));
 
         Tap(app, video.m_Btn_Answer_Picture);
         app.WaitFor(() => UIManager.instance.m_Image_MultiPicture.sprite != null && App.Notice() == null, "answer picture");
@@ -212,6 +206,10 @@ public class ContentTests
         Assert.False(UIManager.instance.m_Btn_PageTurnRight.gameObject.activeSelf);
         app.Run("click m_Btn_PageTurnLeft", "wait 0.5");
         Assert.Equal("2/3", UIManager.instance.m_Text_PicturePageNum.text);
+        Tap(app, Lesson("理论多页图").m_Btn_Answer_Picture);
+        app.WaitFor(() => UIManager.instance.m_Text_PicturePageNum.text == "1/3" && App.Notice() == null, "pages again");
+        app.Run("click m_Btn_PageTurnRight", "wait 0.5");
+        Assert.Equal("2/3", UIManager.instance.m_Text_PicturePageNum.text);
     }
 
     [Fact]
@@ -245,20 +243,24 @@ public class ContentTests
         Assert.NotNull(AudioManager.instance.m_AudioSourceRecord.clip);
         app.Run("wait 0.2");
         Assert.True(AudioManager.instance.m_AudioSourceRecord.time > 0);
-        app.Run("click " + menu + "m_BtnRecordPlayStop", "click " + menu + "Btn_Close");
+        app.Run("click " + menu + "m_BtnRecordPlayStop", "click " + menu + "Btn_Speed", "click " + menu + "Btn_Close");
         Assert.False(App.Active("VideoManager/m_MainMenu"));
         Assert.False(player.isPlaying);
+        Assert.Equal((1f, "1x"), (player.playbackSpeed, VideoManager.instance.m_TextSpeed.text));
     }
 
     [Fact]
     public void AudioPlayerControlsAndSpectrum()
     {
         var (app, _) = Accounts.LoggedIn();
-        Open(app, "BtnEvent_OpenPage_SingleTone", 2);
-        Tap(app, Lesson("单音1-2").m_Btn_Listen);
+        app.Run("click Canvas_UI/Panel_UI_PC/Page_PC_MainMenu/Labels/Label_Examination");
+        Open(app, "BtnEvent_OpenPage_Exam_1", 2);
+        Tap(app, Lesson("套题1-2").m_Btn_Listen);
         var source = AudioManager.instance.m_AudioSource;
         app.WaitFor(() => source.time > 0.3f, "audio");
         const string menu = "AudioManager/m_MainMenu/";
+        Assert.Contains("AudioManager/m_AudioSource (playing lesson_audio)", app.Run("show"));
+        Assert.Equal("套题1-2", App.Text(menu + "m_Text_CurPlayingMediaName"));
         var bars = App.Obj(menu + "Spectrum/Bars").GetComponentsInChildren<RectTransform>().Skip(1).ToList();
         Assert.Equal(32, bars.Count);
         Assert.Contains(bars, b => b.localScale.y > 0.5f);   // the 660 Hz tone lights its band
@@ -279,6 +281,7 @@ public class ContentTests
         Assert.Equal(3, AudioManager.instance.m_AudioSourceRecord.clip.length, 0);
         app.Run("click " + menu + "m_BtnRecordPlayStop", "click " + menu + "Btn_Close");
         Assert.False(App.Active("AudioManager/m_MainMenu"));
+        Assert.Equal((1f, "1x"), (source.pitch, AudioManager.instance.m_TextSpeed.text));
     }
 
     [Fact]
@@ -296,5 +299,8 @@ public class ContentTests
         Assert.StartsWith("安装失败，错误信息", App.Notice());
         Assert.Equal(1, App.Get<Slider>(panel + "m_Slider_DownloadProgress").value);
         Assert.Equal(2052, new System.IO.FileInfo(System.IO.Path.Combine(app.Data, "persistent", "Clairaudience.apk")).Length);
+
+        PlayerPrefs.SetString(MainManager.c_UserAccount, "13800000000");   // no policy notice on this start
+        new App(app.Data, System.IO.Directory.CreateTempSubdirectory("mirror").FullName).WaitForNotice("获取更新版本号失败");
     }
 }

@@ -117,6 +117,8 @@ public class PitchTests
         Assert.InRange(a4.m_MyScore, 98, 100);
         Assert.Equal(Color.green, a4.m_TestSign.color);
         Assert.DoesNotContain(n.Where(x => x.NoteType == NoteType.Note), x => x.m_TestSign.color == Color.white);
+        app.Run("click m_Btn_Cancel_TwoBtn", "set " + panel + "m_Slider_PlayProgress 3", "call DynamicNoteUIManager.TriggerEvent_OnDrag");
+        Assert.Equal(3, DynamicNoteManager.instance.m_CurPlayTime, 1);   // seeking works again once singing has finished
     }
 
     /// <summary>Sings each stage note at its pitch, with a short breath before each.</summary>

@@ -259,6 +259,11 @@ namespace UnityEngine
             if (routine == null) return;
             routine.m_Done = true;
         }
+
+        public void StopAllCoroutines()
+        {
+            foreach (var c in PlayerLoop.Coroutines) if (c.m_Owner == this) c.m_Done = true;
+        }
     }
 
     public sealed class Coroutine
