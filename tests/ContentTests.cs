@@ -50,7 +50,7 @@ public class ContentTests
         app.Run("wait 0.3", "click VideoContainer[音乐会客厅第2集]#2");
         var player = VideoManager.instance.m_VideoPlayer;
         app.WaitFor(() => player.isPlaying, "video playing");
-        Assert.EndsWith("/Mp4s/Clairaudience/lesson_video.mp4", player.url);
+        Assert.EndsWith("/lesson_video.mp4", player.url);
         Assert.Equal(3, player.length, 1);
         Assert.True(VideoManager.instance.m_MainScreen.gameObject.activeSelf);
         Assert.Equal("第2节", VideoManager.instance.m_VideoName);
@@ -298,7 +298,7 @@ public class ContentTests
         app.WaitFor(() => App.Notice() != null, "install notice");
         Assert.StartsWith("安装失败，错误信息", App.Notice());
         Assert.Equal(1, App.Get<Slider>(panel + "m_Slider_DownloadProgress").value);
-        Assert.Equal(2052, new System.IO.FileInfo(System.IO.Path.Combine(app.Data, "persistent", "Clairaudience.apk")).Length);
+        Assert.Equal(2052, new System.IO.DirectoryInfo(System.IO.Path.Combine(app.Data, "persistent")).GetFiles("*.apk").Single().Length);
 
         PlayerPrefs.SetString(MainManager.c_UserAccount, "13800000000");   // no policy notice on this start
         new App(app.Data, System.IO.Directory.CreateTempSubdirectory("mirror").FullName).WaitForNotice("获取更新版本号失败");

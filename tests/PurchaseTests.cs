@@ -60,5 +60,8 @@ public class PurchaseTests
         int daysLeft = (MainManager.s_VIPData.ExpireDate - DateTime.Now).Days;
         Assert.Equal($"现价 {2680 - daysLeft}元/年", App.Text(c_Pay + "Text_DiscountPrice_Golden"));
         Assert.True(App.Active(c_Pay + "Image_Strikethrough_Golden"));
+        app.Run("click Btn_PayGolden");
+        app.WaitForNotice("支付已取消");
+        Assert.Contains(Accounts.Output, l => l.StartsWith("pay order WXC" + phone) && l.EndsWith($": {2680 - daysLeft}.00 yuan"));
     }
 }

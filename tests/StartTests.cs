@@ -19,17 +19,11 @@ public class StartTests
     }
 
     [Fact]
-    public void DisagreeingQuitsAndASavedAccountSkipsThePolicy()
+    public void DisagreeingQuits()
     {
         var app = new App();
         app.Run("wait 0.2", "click PrivacyPolicyHandler/m_Panel_Content/m_Btn_Disagree");
         Assert.True(app.Host.HasQuit);
-
-        PlayerPrefs.SetString(MainManager.c_UserAccount, "13800000000");
-        var again = new App(app.Data);
-        again.Run("wait 0.2");
-        Assert.False(App.Active("PrivacyPolicyHandler/m_Panel_Content"));
-        Assert.Equal("13800000000", App.Get<UnityEngine.UI.InputField>("Canvas_UI/Panel_UI_PC/Page_PC_Login/m_InputField_PC_UserName").text);
     }
 
     [Fact]

@@ -26,7 +26,6 @@ public class GameServer
     private readonly Dictionary<string, Account> m_Accounts = new Dictionary<string, Account>();
     private readonly Dictionary<string, string> m_Codes = new Dictionary<string, string>();
     private readonly Dictionary<string, float> m_Discounts;
-    private readonly List<TcpListener> m_Listeners = new List<TcpListener>();
     private readonly Random m_Random = new Random();
     private readonly Action<string> m_Output;
 
@@ -44,11 +43,6 @@ public class GameServer
         Listen(address, c_AccountPort, ServeAccounts);
         Listen(address, c_PayPort, ServePayment);
         m_Output($"listening on {address}:{c_AccountPort} (accounts) and {address}:{c_PayPort} (payment)");
-    }
-
-    public void Stop()
-    {
-        foreach (var l in m_Listeners) l.Stop();
     }
 
     /// <summary>An account's stored state, by phone number (for tests and the log).</summary>
@@ -69,7 +63,6 @@ public class GameServer
         var listener = new TcpListener(address, port);
         listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
         listener.Start();
-        m_Listeners.Add(listener);
         new Thread(() =>
         {
             while (true)
@@ -194,7 +187,10 @@ public class GameServer
         var f = msg.Split('|');
         if (f.Length < 7 || f[0] != "FDCWeChatPay") return "error";
         float rate = float.TryParse(f[6], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var r) ? r : 1;
-        int fee = (int)Math.Round((f[3] == "1" ? WeChatManager.c_VIP1_BasicPrice : WeChatManager.c_VIP2_BasicPrice) * rate * 100);
+        int price = f[3] == "1" ? WeChatManager.c_VIP1_BasicPrice : WeChatManager.c_VIP2_BasicPrice;
+        // A VIP1 member's golden order: the VIP2 price less the days left, as WeChatManager.GetFinalPrice shows it.
+        if (f[3] != "1" && f[4] == "1" && DateTime.TryParse(f[5], out var expire) && expire > DateTime.Now) price -= (expire - DateTime.Now).Days;
+        int fee = (int)Math.Round(price * rate * 100);
         var pay = new WeChatPayData
         {
             appid = "wx-standin",

@@ -1,3 +1,4 @@
+// Stand-in for the game's server (not the real server): the console program that starts GameServer.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -55,8 +55,6 @@ namespace UnityEngine
         internal readonly List<Component> m_Components = new List<Component>();
         private bool m_ActiveSelf = true;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -337,7 +335,7 @@ namespace UnityEngine
         public static IReadOnlyList<GameObject> RootGameObjects => Roots.ToList();
 
         /// <summary>Installs the main thread's SynchronizationContext (await continuations run in the next frame).</summary>
-        public static void Install() => SynchronizationContext.SetSynchronizationContext(s_Context);
+        private static void Install() => SynchronizationContext.SetSynchronizationContext(s_Context);
 
         /// <summary>Destroys every object at once: a new, empty scene.</summary>
         public static void Reset()

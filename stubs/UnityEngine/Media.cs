@@ -11,9 +11,9 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public enum AudioType { UNKNOWN, WAV, MPEG, OGGVORBIS }
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
-    public enum FFTWindow { Rectangular, Triangle, Hamming, Hanning, Blackman, BlackmanHarris }
+    public enum AudioType { MPEG }
+    public enum AudioRolloffMode { Linear }
+    public enum FFTWindow { Rectangular }
 
     public class AudioClip : Object
     {
@@ -270,13 +270,11 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest : IDisposable
     {
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+        public enum Result { InProgress, Success, ConnectionError, ProtocolError }
 
         public string url { get; }
         public DownloadHandler downloadHandler { get; }
         public Result result { get; private set; } = Result.InProgress;
-        public long responseCode { get; private set; }
-        public string error { get; private set; }
         public bool isDone => result != Result.InProgress;
         public float downloadProgress { get; private set; }
 
@@ -289,7 +287,7 @@ namespace UnityEngine.Networking
             var op = new UnityWebRequestAsyncOperation { m_IsDone = () => isDone };
             string local = WebSource.LocalPath(url);
             if (local != null)
-                Finish(WebSource.ReadLocal(local), 404, null);
+                Finish(WebSource.ReadLocal(local));
             else
                 Task.Run(async () =>
                 {
@@ -297,21 +295,19 @@ namespace UnityEngine.Networking
                     {
                         using var resp = await WebSource.Http.GetAsync(url);
                         var body = await resp.Content.ReadAsByteArrayAsync();
-                        Finish(resp.IsSuccessStatusCode ? body : null, (long)resp.StatusCode, null);
+                        Finish(resp.IsSuccessStatusCode ? body : null);
                     }
-                    catch (Exception e) { Finish(null, 0, e.Message); }
+                    catch (Exception) { Finish(null, true); }
                 });
             return op;
         }
 
-        private void Finish(byte[] body, long failCode, string connectionError)
+        private void Finish(byte[] body, bool connectionError = false)
         {
             downloadHandler.m_Data = body ?? new byte[0];
             downloadHandler.m_Done = true;
-            responseCode = body != null ? 200 : failCode;
             downloadProgress = 1;
-            error = connectionError ?? (body == null ? "HTTP/1.1 " + failCode + " Not Found" : null);
-            result = connectionError != null ? Result.ConnectionError : body == null ? Result.ProtocolError : Result.Success;
+            result = connectionError ? Result.ConnectionError : body == null ? Result.ProtocolError : Result.Success;
         }
 
         public void Dispose() { }

@@ -34,7 +34,6 @@ namespace UnityEngine.Events
     {
         private readonly List<UnityAction> m_Calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => m_Calls.Add(call);
-        public void RemoveListener(UnityAction call) => m_Calls.Remove(call);
         public void RemoveAllListeners() => m_Calls.Clear();
         public void Invoke() { InvokePersistent(); foreach (var c in m_Calls.ToArray()) Safe(() => c()); }
     }
@@ -43,7 +42,6 @@ namespace UnityEngine.Events
     {
         private readonly List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => m_Calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => m_Calls.Remove(call);
         public void RemoveAllListeners() => m_Calls.Clear();
         public void Invoke(T0 arg) { InvokePersistent(); foreach (var c in m_Calls.ToArray()) Safe(() => c(arg)); }
     }
@@ -78,8 +76,7 @@ namespace UnityEngine.UI
     public class Selectable : MonoBehaviour
     {
         public bool interactable = true;
-        [SerializeField] private Image m_TargetImage;
-        public Image image { get => m_TargetImage ? m_TargetImage : GetComponent<Image>(); set => m_TargetImage = value; }
+        public Image image => GetComponent<Image>();
     }
 
     public class Button : Selectable
