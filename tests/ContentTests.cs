@@ -11,7 +11,7 @@ public class ContentTests
 
     private static Drawer[] Drawers() => App.Obj(c_Drawers).GetComponentsInChildren<Drawer>();
     private static DrawerChild Lesson(string subId) => Object.FindObjectsOfType<DrawerChild>().Single(c => c.SubTitle == subId);
-    private static bool Shows(DrawerChild c, Button b) => b.gameObject.activeSelf;
+    private static bool Shows(Button b) => b.gameObject.activeSelf;
 
     /// <summary>Opens a page through its handler and waits until it has built its drawers.</summary>
     private static Drawer[] Open(App app, string handler, int drawers)
@@ -73,7 +73,7 @@ public class ContentTests
     {
         var (app, _) = Accounts.LoggedIn();
         foreach (var handler in new[] { "BtnEvent_OpenPage_Interval", "BtnEvent_OpenPage_Chord", "BtnEvent_OpenPage_Beat", "BtnEvent_OpenPage_Melody", "BtnEvent_OpenPage_SingleTone" })
-            Assert.DoesNotContain(Open(app, handler, 2).SelectMany(x => x.m_DrawerChildList), c => Shows(c, c.m_Btn_Answer) && c.m_VideoName == "0");
+            Assert.DoesNotContain(Open(app, handler, 2).SelectMany(x => x.m_DrawerChildList), c => Shows(c.m_Btn_Answer) && c.m_VideoName == "0");
         var d = Drawers();
         Assert.Equal("单音", UIManager.instance.m_Text_Title.text);
         float below = d[1].transform.localPosition.y;
@@ -99,7 +99,7 @@ public class ContentTests
         Assert.True(VideoManager.instance.m_MainScreen.gameObject.activeSelf);
         app.Run("call VideoManager.BtnEvent_CloseVideo");
 
-        Assert.False(Shows(Lesson("单音1-2"), Lesson("单音1-2").m_Btn_Answer_Picture));
+        Assert.False(Shows(Lesson("单音1-2").m_Btn_Answer_Picture));
 
         Tap(app, video.m_Btn_Answer_Picture);
         app.WaitFor(() => UIManager.instance.m_Image_MultiPicture.sprite != null && App.Notice() == null, "answer picture");
@@ -114,11 +114,11 @@ public class ContentTests
         app.Run("click Canvas_UI/Panel_UI_PC/Page_PC_MainMenu/Labels/Label_Sing");
         Open(app, "BtnEvent_OpenPage_Sing_Child", 2);
         var score = Lesson("视唱1-1");
-        Assert.True(Shows(score, score.m_Btn_ListenAndSingWithDynamicNote));
-        Assert.False(Shows(score, score.m_Btn_ListenAndSing) || Shows(score, score.m_Btn_Listen) || Shows(score, score.m_Btn_Practice));
+        Assert.True(Shows(score.m_Btn_ListenAndSingWithDynamicNote));
+        Assert.False(Shows(score.m_Btn_ListenAndSing) || Shows(score.m_Btn_Listen) || Shows(score.m_Btn_Practice));
         var drill = Lesson("视唱1-2");
-        Assert.True(Shows(drill, drill.m_Btn_ListenAndSing));
-        Assert.False(Shows(drill, drill.m_Btn_ListenAndSingWithDynamicNote));
+        Assert.True(Shows(drill.m_Btn_ListenAndSing));
+        Assert.False(Shows(drill.m_Btn_ListenAndSingWithDynamicNote));
         Tap(app, drill.m_Btn_ListenAndSing);
         app.WaitFor(() => ListenAndSing.IsShowListenAndSingMenu, "drill panel");
         Assert.Equal(4, ListenAndSing.instance.m_StandardHerzList.Length);
@@ -126,14 +126,14 @@ public class ContentTests
 
         Open(app, "BtnEvent_OpenPage_Sing_MelodyFrag", 2);
         var answer = Lesson("旋律片段视唱1-1");
-        Assert.True(Shows(answer, answer.m_Btn_Answer));
-        Assert.False(Shows(answer, answer.m_Btn_Practice));
+        Assert.True(Shows(answer.m_Btn_Answer));
+        Assert.False(Shows(answer.m_Btn_Practice));
 
         // Practice runs through VideoManager.PlayVideo with the clip and video from Resources.
         VideoManager.PlayVideo(PlayType.ListenAndSingMode, answer.m_VideoName);
         Assert.True(ListenAndSing.IsShowListenAndSingMenu);
         Assert.Equal("lesson_video", ListenAndSing.instance.m_CurAudioClip.name);
-        Assert.Equal(VideoSource.VideoClip, VideoManager.instance.m_VideoPlayer.source == VideoSource.Url ? VideoSource.Url : VideoSource.VideoClip);
+        Assert.Equal(VideoSource.VideoClip, VideoManager.instance.m_VideoPlayer.source);
     }
 
     [Fact]
@@ -145,8 +145,8 @@ public class ContentTests
         {
             Open(app, handler, 2);
             Assert.Equal(title, UIManager.instance.m_Text_Title.text);
-            Assert.True(Shows(Lesson(title + "1-1"), Lesson(title + "1-1").m_Btn_Answer));
-            Assert.False(Shows(Lesson(title + "1-2"), Lesson(title + "1-2").m_Btn_Answer));
+            Assert.True(Shows(Lesson(title + "1-1").m_Btn_Answer));
+            Assert.False(Shows(Lesson(title + "1-2").m_Btn_Answer));
         }
         var practice = Lesson("旋律听辨2-1");
         Tap(app, practice.m_Btn_Practice);
@@ -164,15 +164,15 @@ public class ContentTests
         var folders = FolderManager.instance.m_FolderList;
         Assert.Equal(new[] { "基础乐理", "进阶乐理" }, folders.Select(f => f.FolderName));
         Assert.True(folders[1].m_Icon_Lock_VIP1.activeSelf, string.Join(",", folders.Select(f => f.UnlockVIPLevel + ":" + f.m_Icon_Lock_VIP1.activeSelf)));
-        app.Run("click m_Prefab_Folder[进阶乐理]/m_Btn_Folder".Replace("m_Prefab_Folder[进阶乐理]/m_Btn_Folder", "Canvas_UI/Panel_UI_PC/Page_PC_FolderStyle/Scroll View/Viewport/Content/m_Prefab_Folder[进阶乐理]/m_Btn_Folder"));
+        app.Run("click Canvas_UI/Panel_UI_PC/Page_PC_FolderStyle/Scroll View/Viewport/Content/m_Prefab_Folder[进阶乐理]/m_Btn_Folder");
         Assert.True(UIManager.instance.m_Panel_WXPay.activeSelf);
         app.Run("click WeChatUIManager/Panel_WeChatPay/Btn_Close", "click Canvas_UI/Panel_UI_PC/Page_PC_FolderStyle/Scroll View/Viewport/Content/m_Prefab_Folder[基础乐理]/m_Btn_Folder");
         Assert.True(UIManager.instance.m_PC_Page_FolderSub.activeSelf);
         Assert.Equal("基础乐理", UIManager.instance.m_Text_Title_FolderSub.text);
         var lessons = FolderManager.instance.m_DrawerList;
         Assert.Equal(new[] { "第1课", "第2课" }, lessons.Select(l => l.SubTitle));
-        Assert.True(Shows(lessons[0], lessons[0].m_Btn_Answer) && !Shows(lessons[0], lessons[0].m_Btn_ListenAndSingWithDynamicNote));
-        Assert.True(Shows(lessons[1], lessons[1].m_Btn_ListenAndSingWithDynamicNote) && !Shows(lessons[1], lessons[1].m_Btn_Answer));
+        Assert.True(Shows(lessons[0].m_Btn_Answer) && !Shows(lessons[0].m_Btn_ListenAndSingWithDynamicNote));
+        Assert.True(Shows(lessons[1].m_Btn_ListenAndSingWithDynamicNote) && !Shows(lessons[1].m_Btn_Answer));
     }
 
     [Fact]

@@ -409,7 +409,7 @@ namespace UnityEngine
             if (!b.m_OnEnabledCalled) return;
             b.m_OnEnabledCalled = false;
             Call(b, "OnDisable");
-            foreach (var c in Coroutines) if (c.m_Owner == b) c.m_Done = true;
+            (b as MonoBehaviour)?.StopAllCoroutines();
         }
 
         internal static void ActivationChanged(GameObject go, bool wasActive)
