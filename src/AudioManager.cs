@@ -173,12 +173,12 @@ public class AudioManager : MonoBehaviour
     {
         if (string.IsNullOrEmpty(_audioURL)) yield break;
 
-        UnityEngine.Networking.UnityWebRequest webRequest = UnityEngine.Networking.UnityWebRequestMultimedia.GetAudioClip(_audioURL, AudioType.MPEG);
+        using UnityEngine.Networking.UnityWebRequest webRequest = UnityEngine.Networking.UnityWebRequestMultimedia.GetAudioClip(_audioURL, AudioType.MPEG);
 
         webRequest.SendWebRequest();
 
-        // Polls once per frame; on a connection or protocol error it ends without calling the
-        // action, so the caller gets no callback at all.
+        // Polls once per frame; on a connection or protocol error it shows an error notice and
+        // ends without calling the action.
         do
         {
             yield return new WaitForEndOfFrame();
@@ -186,6 +186,7 @@ public class AudioManager : MonoBehaviour
             if (webRequest.result == UnityEngine.Networking.UnityWebRequest.Result.ConnectionError
                 || webRequest.result == UnityEngine.Networking.UnityWebRequest.Result.ProtocolError)
             {
+                NoticeManager.Show("网络错误，请重试", NoticeType.Type_1);
                 yield break;
             }
 

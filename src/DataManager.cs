@@ -67,7 +67,7 @@ public class DataManager : MonoBehaviour
         s_FileSavePath_PC = Application.streamingAssetsPath;
         s_FileSavePath_ANDROID = Application.persistentDataPath;
         s_FileLoadPath_PC = Application.streamingAssetsPath + "/";
-        s_FileLoadPath_ANDROID = "file://" + Application.persistentDataPath + "/";
+        s_FileLoadPath_ANDROID = Application.persistentDataPath + "/";
     }
 
     public static void DownloadFileString(string _fileURL, UnityAction<string> _action)
@@ -92,7 +92,7 @@ public class DataManager : MonoBehaviour
     private static IEnumerator IDownloadFileBytes(string _fileURL, UnityAction<float> _progress, UnityAction<byte[]> _action)
     {
         if (string.IsNullOrEmpty(_fileURL)) { yield break; }
-        UnityWebRequest webRequest = UnityWebRequest.Get(_fileURL);
+        using UnityWebRequest webRequest = UnityWebRequest.Get(_fileURL);
         webRequest.SendWebRequest();
         while (true)
         {
@@ -118,7 +118,7 @@ public class DataManager : MonoBehaviour
         // extension.
         if (!instance.m_IsLocalLoad)
         {
-            UnityWebRequest webRequest = UnityWebRequest.Get(_fileURL);
+            using UnityWebRequest webRequest = UnityWebRequest.Get(_fileURL);
             webRequest.SendWebRequest();
             while (true)
             {
@@ -133,11 +133,10 @@ public class DataManager : MonoBehaviour
         }
         else
         {
-            // Keeps only the text before the first dot, so "a.json" becomes "a" and "a.b.json"
-            // becomes "a", not "a.b".
+            // Drops the extension, so "a.json" becomes "a" and "a.b.json" becomes "a.b".
             if (_fileURL.Contains("."))
             {
-                _fileURL = _fileURL.Split('.')[0];
+                _fileURL = _fileURL.Substring(0, _fileURL.LastIndexOf('.'));
             }
             // The cast throws if nothing is found at the path, and then _action is never called.
             var targetAset = (TextAsset)Resources.Load(_fileURL);
@@ -157,11 +156,11 @@ public class DataManager : MonoBehaviour
 
         if (!instance.m_IsLocalLoad)
         {
-            UnityWebRequest webRequest = UnityWebRequestTexture.GetTexture(PicturePath + _fileName);
+            using UnityWebRequest webRequest = UnityWebRequestTexture.GetTexture(PicturePath + _fileName);
             webRequest.SendWebRequest();
             while (true)
             {
-                if (webRequest.result == UnityWebRequest.Result.ConnectionError)
+                if (webRequest.result == UnityWebRequest.Result.ConnectionError || webRequest.result == UnityWebRequest.Result.ProtocolError)
                 {
                     NoticeManager.Show("网络错误，请重试", NoticeType.Type_1);
                     yield break;

@@ -49,7 +49,7 @@ public class DrawerChild : MonoBehaviour
                 NoticeManager.Show("加载中...", NoticeType.Type_2);
 
                 // "0" marks a lesson with no video. Video takes priority over audio, and if both
-                // names are "0" the button does nothing and shows no loading notice.
+                // names are "0" the button does nothing and closes the loading notice again.
                 if (m_VideoName != "0")
                 {
                     string tmpVideoPath = DataManager.VideoFilePath + m_VideoName + ".mp4";
@@ -87,6 +87,10 @@ public class DrawerChild : MonoBehaviour
                         NoticeManager.Close();
                     }
                     );
+                }
+                else
+                {
+                    NoticeManager.Close();
                 }
             });
         });

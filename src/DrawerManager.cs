@@ -615,12 +615,11 @@ public class DrawerManager : MonoBehaviour
                             UIManager.instance.m_PictureBackground.SetActive(false);
                             UIManager.instance.m_Panel_PictureBrowerControl.SetActive(false);
                         }
-                        // This runs after the "0" check above and always shows the picture button.
-                        // So under Theory a row with PictureName "0" still shows the button, but
-                        // with no picture name stored.
+                        // The picture button follows the "0" check above, so a row with
+                        // PictureName "0" shows none.
                         child.m_Btn_Listen.gameObject.SetActive(false);
                         child.m_Btn_Answer.gameObject.SetActive(false);
-                        child.m_Btn_Answer_Picture.gameObject.SetActive(true);
+                        child.m_Btn_Answer_Picture.gameObject.SetActive(item.PictureName != "0");
                         child.m_Btn_ListenAndSing.gameObject.SetActive(false);
                         break;
                     case LabelType.Listen:
@@ -1146,9 +1145,9 @@ public class DrawerManager : MonoBehaviour
     /// <param name="_finishedAction"></param>
     public static void ClearDrawersAsync(UnityAction _finishedAction)
     {
-        // This coroutine is not stored in s_Coroutine_Load, so StopLoadCoroutine does not stop it.
-        // Starting a load while it runs lets both work on m_DrawerList.
-        instance.StartCoroutine(IClearDrawersAsync(_finishedAction));
+        // Stored in s_Coroutine_Load, so a load started while it runs stops it first and then
+        // clears the drawers itself.
+        s_Coroutine_Load = instance.StartCoroutine(IClearDrawersAsync(_finishedAction));
     }
     /// <summary>
     /// Destroys one drawer per frame. The list is cleared and the callback invoked only after all

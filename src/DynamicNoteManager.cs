@@ -128,7 +128,7 @@ public class DynamicNoteManager : MonoBehaviour
                 short _totalDuration = 0;
                 foreach (var _item in instance.m_OriginalNoteDataList)
                 {
-                    if (_item.m_MeasureIndex == 1)
+                    if (_item.m_MeasureIndex == 1 && !_item.m_IsChord)
                     {
                         _totalDuration += _item.m_Duration;
                     }
@@ -317,6 +317,12 @@ public class DynamicNoteManager : MonoBehaviour
                                 {
                                     foreach (var _thisSlurData in _newNote.m_NoteData.m_SlurList)
                                     {
+                                        // Once the open slur has been released, the rest of
+                                        // this note's slurs have nothing to close.
+                                        if (_lastSlurNote == null)
+                                        {
+                                            break;
+                                        }
                                         if (_thisSlurData.m_Type == NoteSlurType.Stop && _thisSlurData.m_Number != 0)
                                         {
                                             if (_lastSlurData.m_Number == _thisSlurData.m_Number)
@@ -838,7 +844,7 @@ public class DynamicNoteManager : MonoBehaviour
     {
         if (_node == null || _node.ChildNodes.Count == 0)
         {
-            return null;
+            return "Null";
         }
         if (string.IsNullOrEmpty(_nodeName))
         {
@@ -896,7 +902,7 @@ public class DynamicNoteManager : MonoBehaviour
     {
         if (_node == null || _node.ChildNodes.Count == 0)
         {
-            return null;
+            return "Null";
         }
         if (string.IsNullOrEmpty(_nodeName))
         {
@@ -1013,7 +1019,7 @@ public class DynamicNoteManager : MonoBehaviour
     {
         if (_node == null || _node.ChildNodes.Count == 0)
         {
-            return null;
+            return new List<SlurData>();
         }
 
         List<SlurData> _slurDataResult = new List<SlurData>();
@@ -1077,7 +1083,7 @@ public class DynamicNoteManager : MonoBehaviour
         float _totalNoteLength = 0;
         foreach (var _item in _noteDataList)
         {
-            if (_item.m_MeasureIndex == 1)
+            if (_item.m_MeasureIndex == 1 && !_item.m_IsChord)
             {
                 _totalNoteLength += _item.m_Duration;
             }

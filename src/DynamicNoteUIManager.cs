@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -284,11 +285,19 @@ public class DynamicNoteUIManager : MonoBehaviour
             // Near-silent volume, so the recording is played through without being heard much.
             ListenAndSing.instance.m_AudioSource_UserData.volume = 0.01f;
 
-            // Busy-waits on the main thread until the microphone has written samples, so playback
-            // does not start on an empty clip.
-            while (Microphone.GetPosition(microphoneDeviceName) <= 0) { }
-            ListenAndSing.instance.m_AudioSource_UserData.Play();
+            // Waits a frame at a time until the microphone has written samples, so playback does
+            // not start on an empty clip.
+            StartCoroutine(IPlayUserDataWhenRecording(microphoneDeviceName));
         }, null, 3, "确定", "取消");
+    }
+
+    private IEnumerator IPlayUserDataWhenRecording(string _microphoneDeviceName)
+    {
+        while (Microphone.GetPosition(_microphoneDeviceName) <= 0)
+        {
+            yield return null;
+        }
+        ListenAndSing.instance.m_AudioSource_UserData.Play();
     }
 
     public void BtnEvent_StopSing()

@@ -36,7 +36,7 @@ public class LabelBtnManager : MonoBehaviour
         List<string> labelBtnNames = new List<string>(_labelBtnNames.Split(';'));
         List<string> picturePathes = new List<string>(_pictureNames.Split(';'));
         
-        for (int i = 0; i < labelBtnNames.Count; i++)
+        for (int i = 0; i < Math.Min(labelBtnNames.Count, picturePathes.Count); i++)
         {
             LabelBtnHelper labelBtn = Instantiate(UIManager.instance.m_Btn_LabelBtnPrefab);
             labelBtn.name = labelBtn.name.Replace("(Clone)", "[" + (i + 1) + "]");

@@ -238,6 +238,8 @@ public class ListenAndSing : MonoBehaviour
     /// </summary>
     public void BtnEvent_Close()
     {
+        // The reference playback and the recording wait in coroutines; they end with the panel.
+        StopAllCoroutines();
         VideoManager.instance.RecoverAllAudioSources();
         VideoManager.instance.m_VideoPlayer.SetDirectAudioMute((ushort)0, false);
 
@@ -398,8 +400,8 @@ public class ListenAndSing : MonoBehaviour
 
         for (int i = 0; i < m_UserDataList.Length; i++)
         {
-            // Segments whose reference stayed 0 give NaN or infinity in GetScore, which casts to
-            // an undefined integer.
+            // A segment whose reference stayed 0 scores 100 if the user was silent there too,
+            // else 0.
             float stantardHerzData = m_StandardHerzList[i];
             float userHerzData = m_UserHerzList[i];
 
@@ -430,7 +432,7 @@ public class ListenAndSing : MonoBehaviour
     {
         float deviationData = Mathf.Abs(_userHerzData - _standardHerzData);
 
-        int scoreData = (int)((1 - Mathf.Clamp01(deviationData / _standardHerzData)) * 100);
+        int scoreData = (int)((1 - Mathf.Clamp01(deviationData / Mathf.Max(_standardHerzData, 1))) * 100);
 
         return scoreData;
     }

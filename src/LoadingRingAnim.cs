@@ -15,7 +15,9 @@ public class LoadingRingAnim : MonoBehaviour
     {
         m_FillFinished = false;
         m_LoadingRing.fillAmount = 0;
-        // Started on every enable; Unity stops coroutines on disable, so they do not pile up.
+        // Started on every enable. Disabling only the component keeps its coroutines running, so
+        // the earlier one is stopped first and they do not pile up.
+        StopAllCoroutines();
         StartCoroutine(ILoadingRingAnim());
     }
 

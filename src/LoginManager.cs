@@ -243,7 +243,7 @@ public class LoginManager : MonoBehaviour
                     string temp_Account = UIManager.instance.m_InputField_PC_UserName.text;
                     string temp_DataStr = MsgData.GetData(_msgStr, 2);
 
-                    if (temp_DataStr != null && temp_DataStr == "Null")
+                    if (temp_DataStr == null || temp_DataStr == "Null")
                     {
                         UserCenter.s_CurLearningData = new LearningData();
                         UserCenter.s_CurLearningData.Date = DateTime.Now;

@@ -278,7 +278,7 @@ public class NoteHelper : MonoBehaviour
                 // leaves the name empty.
                 string _3 = ((NoteStep)((int)value + m_NoteData.m_Alter)).ToString().ToLower();
                 string _4 = NoteTimeType.ToString().ToLower();
-                if (m_NoteData.m_Accidental == NoteAccidentalType.Sharp)
+                if (m_NoteData.m_Accidental == NoteAccidentalType.Sharp || m_NoteData.m_Alter > 0)
                 {
                     _2 = "#";
                     _3 = value.ToString().ToLower();
@@ -343,7 +343,7 @@ public class NoteHelper : MonoBehaviour
                 // back toward the staff.
                 if (y <= 0 || y >= 90)
                 {
-                    int _value = (int)Mathf.Clamp(Mathf.Abs(y > 90 ? y - 90 : y) / 7.5f, 1, ushort.MaxValue);
+                    int _value = (int)Mathf.Clamp(Mathf.Abs(y >= 90 ? y - 90 : y) / 7.5f, 1, ushort.MaxValue);
                     if (_value > 1)
                     {
                         _value = _value - ((y / 7.5f % 2).Equals(0) ? 0 : 1);
@@ -535,8 +535,8 @@ public class NoteHelper : MonoBehaviour
         _as.clip = m_MyPitchClip;
         _as.Play();
 
-        // Throws if no clip was found for the name, because m_MyPitchClip.length is read here.
-        Destroy(_obj, m_MyPitchClip.length);
+        // A note with no clip for its name makes no sound, and its object goes at once.
+        Destroy(_obj, m_MyPitchClip != null ? m_MyPitchClip.length : 0);
     }
 
     private void CalculateScore()

@@ -102,6 +102,8 @@ public class NoticeManager : MonoBehaviour
     // 启动倒计时
     private void StartCountDown(int _countDown, UnityAction _action) {
         m_Text_CountDown_Type4.text = _countDown.ToString();
+        // A new countdown replaces one still running.
+        StopAllCoroutines();
         StartCoroutine(IStartCountDown(_countDown, _action));
     }
 

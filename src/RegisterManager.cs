@@ -239,6 +239,7 @@ public class RegisterManager : MonoBehaviour
             {
                 txt1.text = "";
             }
+            txt2.text = "";
             m_IFVerify_Password = false;
         }
         else
@@ -344,7 +345,7 @@ public class RegisterManager : MonoBehaviour
         _phoneNumber = _phoneNumber.Trim();
         int _phoneNumberLength = _phoneNumber.Length;
         bool is_ctcc = Regex.IsMatch(_phoneNumber, @"^[1]+[3-8]+\d{9}");     //中国通信
-        bool is_cucc = Regex.IsMatch(_phoneNumber, @"^[1]+[9][1,8,9]+\d{8}");//中国联通
+        bool is_cucc = Regex.IsMatch(_phoneNumber, @"^[1]+[9][0-9]+\d{8}");//中国联通
         if ((!is_ctcc && !is_cucc) || _phoneNumberLength != 11)
         {
             return false;

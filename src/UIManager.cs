@@ -1201,6 +1201,7 @@ public class UIManager : MonoBehaviour
                 }
                 instance.m_PC_Page_TrueVideoSub.transform.Find("Text_Title").GetComponent<Text>().text = data.Title;
                 instance.m_PC_Page_TrueVideoSub.transform.Find("Text_SubTitle").GetComponent<Text>().text = "";
+                instance.m_PC_Page_TrueVideoSub.transform.Find("Btn_Back").GetComponent<Button>().onClick.RemoveAllListeners();
                 instance.m_PC_Page_TrueVideoSub.transform.Find("Btn_Back").GetComponent<Button>().onClick.AddListener(() =>
                 {
                     OpenPage(instance.m_PC_Page_TrueVideo);

@@ -140,6 +140,7 @@ public class VideoManager : MonoBehaviour
                     if (instance.m_VideoPlayer.clip != null)
                     {
                         instance.IsShowMainMenu = true;
+                        instance.m_VideoPlayer.SetDirectAudioMute(0, false); // video clip的声音不静音
                         instance.m_VideoPlayer.Stop();
                         instance.m_MainScreen.gameObject.SetActive(true);
                         instance.m_VideoName = _videoName;
@@ -167,6 +168,7 @@ public class VideoManager : MonoBehaviour
                     if (instance.m_VideoPlayer.clip != null)
                     {
                         instance.IsShowMainMenu = true;
+                        instance.m_VideoPlayer.SetDirectAudioMute(0, false); // video clip的声音不静音
                         instance.m_VideoPlayer.Stop();
                         instance.m_MainScreen.gameObject.SetActive(false);
                         instance.m_VideoName = _videoName;
@@ -223,19 +225,28 @@ public class VideoManager : MonoBehaviour
         {
             if (_videoURL.Contains("."))
             {
-                _videoURL = _videoURL.Split('.')[0];
+                _videoURL = _videoURL.Substring(0, _videoURL.LastIndexOf('.'));
             }
             _videoPlayer.source = VideoSource.VideoClip;
             _videoPlayer.clip = Resources.Load<VideoClip>(_videoURL);
         }
 
         // 开始播放
+        bool isFailed = false;
+        VideoPlayer.ErrorEventHandler onError = (source, message) => isFailed = true;
+        _videoPlayer.errorReceived += onError;
         _videoPlayer.Prepare();
 
         while (true)
         {
             yield return new WaitForEndOfFrame();
 
+            if (isFailed)
+            {
+                _videoPlayer.errorReceived -= onError;
+                NoticeManager.Show("网络错误，请重试", NoticeType.Type_1);
+                yield break;
+            }
             if (_videoPlayer.isPrepared)
             {
                 _videoPlayer.time = 0;
@@ -246,6 +257,7 @@ public class VideoManager : MonoBehaviour
                 }
             }
         }
+        _videoPlayer.errorReceived -= onError;
         _action?.Invoke();
     }
 
@@ -265,7 +277,7 @@ public class VideoManager : MonoBehaviour
             yield break;
         }
 
-        var webRequest = UnityWebRequestMultimedia.GetAudioClip(_audioURL, AudioType.MPEG);
+        using var webRequest = UnityWebRequestMultimedia.GetAudioClip(_audioURL, AudioType.MPEG);
         webRequest.SendWebRequest();
 
         do
@@ -273,6 +285,7 @@ public class VideoManager : MonoBehaviour
             yield return new WaitForEndOfFrame();
             if (webRequest.result == UnityWebRequest.Result.ConnectionError || webRequest.result == UnityWebRequest.Result.ProtocolError)
             {
+                NoticeManager.Show("网络错误，请重试", NoticeType.Type_1);
                 yield break;
             }
         } while (webRequest.isDone == false);

@@ -347,16 +347,20 @@ namespace UnityEngine.Video
         private string m_PreparedFrom;
         private readonly Dictionary<ushort, bool> m_Mute = new Dictionary<ushort, bool>();
 
+        public delegate void ErrorEventHandler(VideoPlayer source, string message);
+        /// <summary>Raised when Prepare cannot read the URL or clip.</summary>
+        public event ErrorEventHandler errorReceived;
+
         private string Current => source == VideoSource.Url ? url : clip?.m_Path;
 
-        /// <summary>Prepared when the URL or clip resolves; the length comes from the MP4's mvhd box.</summary>
+        /// <summary>Prepared when the URL or clip resolves (else errorReceived); the length comes from the MP4's mvhd box.</summary>
         public void Prepare()
         {
             string from = Current;
             if (isPrepared && from == m_PreparedFrom) return;
             isPrepared = false; m_PreparedFrom = from; time = 0;
             var bytes = string.IsNullOrEmpty(from) ? null : WebSource.ReadNow(from);
-            if (bytes == null) { Debug.LogError("VideoPlayer: cannot read " + from); return; }
+            if (bytes == null) { Debug.LogError("VideoPlayer: cannot read " + from); errorReceived?.Invoke(this, "cannot read " + from); return; }
             length = MvhdSeconds(bytes);
             isPrepared = true;
         }
