@@ -21,7 +21,7 @@ public class AccountTests
         app.Run("type m_IF_Register_Password secret1", "type m_IF_Register_PasswordRepeat secret2");
         Assert.Equal("两次输入的密码不一致", App.Text(c_Panel + "m_Text_Register_PasswordRepeatVerifyResult"));
 
-        string phone = Accounts.NewPhone();
+        string phone = "193" + Accounts.NewPhone().Substring(3);   // a 19x number
         Accounts.FillPanel(app, phone, "secret1");
         Assert.Equal("手机号码未被注册", App.Text(c_Panel + "m_Text_Register_VerifyResult"));
         Assert.EndsWith("秒后重新发送", App.Text(c_Panel + "m_Btn_Register_VerifyCode/Text"));

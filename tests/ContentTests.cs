@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -148,6 +149,8 @@ public class ContentTests
             Assert.True(Shows(Lesson(title + "1-1").m_Btn_Answer));
             Assert.False(Shows(Lesson(title + "1-2").m_Btn_Answer));
         }
+        Tap(app, Lesson("旋律听辨2-2").m_Btn_Listen);   // no video, no audio: the loading notice closes again
+        app.WaitFor(() => App.Notice() == null, "no media");
         var practice = Lesson("旋律听辨2-1");
         Tap(app, practice.m_Btn_Practice);
         app.WaitFor(() => ListenAndSing.IsShowListenAndSingMenu, "practice");
@@ -182,9 +185,32 @@ public class ContentTests
         app.Run("click Canvas_UI/Panel_UI_PC/Page_PC_MainMenu/Labels/Label_Theory");
         Open(app, "BtnEvent_OpenPage_Theory_1", 2);
         var image = UIManager.instance.m_Image_MultiPicture;
+        string mirror = System.Environment.GetEnvironmentVariable("WEB_MIRROR"), empty = Directory.CreateTempSubdirectory("empty").FullName;
+        System.Environment.SetEnvironmentVariable("WEB_MIRROR", empty);
+        Tap(app, Lesson("理论单图").m_Btn_Answer_Picture);   // the server lacks it: an error, and nothing cached
+        app.WaitForNotice("网络错误，请重试");
+        app.Run("click m_Btn_Confirm_OneBtn");
+        System.Environment.SetEnvironmentVariable("WEB_MIRROR", mirror);
         Tap(app, Lesson("理论单图").m_Btn_Answer_Picture);
         app.WaitFor(() => image.sprite != null && App.Notice() == null, "single picture");
         Assert.Contains("/m_Image_MultiPicture [320x", app.Run("show"));
+
+        Application.platform = RuntimePlatform.Android;   // Android caches under persistentDataPath
+        try
+        {
+            Tap(app, Lesson("理论单图").m_Btn_Answer_Picture);
+            app.WaitFor(() => App.Notice() == null, "downloaded on Android");
+            System.Environment.SetEnvironmentVariable("WEB_MIRROR", empty);
+            image.sprite = null;
+            Tap(app, Lesson("理论单图").m_Btn_Answer_Picture);
+            app.WaitFor(() => image.sprite != null && App.Notice() == null, "cached picture");
+            Assert.Equal(320, image.sprite.texture.width);
+        }
+        finally
+        {
+            Application.platform = RuntimePlatform.LinuxPlayer;
+            System.Environment.SetEnvironmentVariable("WEB_MIRROR", mirror);
+        }
 
         Tap(app, Lesson("理论标签图").m_Btn_Answer_Picture);
         app.WaitFor(() => image.sprite != null && image.sprite.texture.width == 330 && App.Notice() == null, "first label's picture");
@@ -247,6 +273,10 @@ public class ContentTests
         Assert.False(App.Active("VideoManager/m_MainMenu"));
         Assert.False(player.isPlaying);
         Assert.Equal((1f, "1x"), (player.playbackSpeed, VideoManager.instance.m_TextSpeed.text));
+
+        System.Environment.SetEnvironmentVariable("WEB_MIRROR", Directory.CreateTempSubdirectory("empty").FullName);
+        Tap(app, Lesson("单音1-1").m_Btn_Answer);   // the video can't be had
+        app.WaitForNotice("网络错误，请重试");
     }
 
     [Fact]

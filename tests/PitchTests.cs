@@ -62,6 +62,11 @@ public class PitchTests
         app.WaitFor(() => drill.m_Text_Notice.text == "回放中...", "playback", 5);
         app.WaitFor(() => drill.m_Btn_StartSing.gameObject.activeSelf, "score", 5);
         Assert.InRange(int.Parse(drill.m_Text_Score.text), 73, 77);
+
+        app.Run("click m_Btn_PlayStandard");
+        app.WaitFor(() => drill.m_Text_Notice.text == "请听题", "reference playing again");
+        app.Run("click m_Btn_Close", "wait 4");   // closed while the reference plays: nothing comes back after it
+        Assert.False(drill.m_Btn_StartSing.gameObject.activeSelf);
     }
 
     [Fact]
@@ -80,14 +85,15 @@ public class PitchTests
         Assert.Equal(("3", "4"), (measures[0].m_Text_Beat.text, measures[0].m_Text_BeatType.text));
         Assert.True(measures[4].m_Obj_FinalEndLine.activeSelf && !measures[4].m_Obj_MeasureEndLine.activeSelf);
         var n = ui.m_NoteHelperList;
-        Assert.Equal(15, n.Count);   // the pickup's filler rest is not drawn
+        Assert.Equal(16, n.Count);   // the pickup's filler rest is not drawn; the empty sound element is no note
         Assert.True(n[2].m_Obj_BeamTop.activeSelf);                                          // beamed eighths
-        Assert.Contains(n[1].GetComponentsInChildren<Transform>(), t => t.name.StartsWith("m_SlurPrefab_Above"));   // slur
+        Assert.Contains(n[1].GetComponentsInChildren<Transform>(), t => t.name.StartsWith("m_SlurPrefab_Above"));   // slur, closed by a note that starts another
         Assert.True(n[5].m_TupletHelper.gameObject.activeSelf);                              // triplet
         Assert.True(n[13].m_Tie_Above.activeSelf);                                           // tie across the bar
         Assert.True(n[8].m_Dot.activeSelf && n[9].m_Obj_BeamMiddle.activeSelf);             // dotted note, sixteenths
-        Assert.Contains(n[11].transform.Cast<Transform>(), t => t.name == "m_SingleLinePrefab"); // C4 below the staff
-        Assert.Contains(n[13].transform.Cast<Transform>(), t => t.name == "m_SingleLinePrefab"); // A5 above it
+        Assert.Contains(n[11].transform.Cast<Transform>(), t => t.name == "m_SingleLinePrefab"); // C#4 below the staff
+        Assert.Equal("one_#c_quarter", n[11].m_MyPitchClip.name);                            // sharp by alter alone
+        Assert.Single(n[13].transform.Cast<Transform>(), t => t.name == "m_SingleLinePrefab");   // A5 above it, one line
         Assert.Equal("00:11", ui.m_Text_PlayWholeTime.text);
 
         const string panel = "DynamicNoteUIManager/m_Panel_DynamicNoteRoot/";
@@ -105,7 +111,9 @@ public class PitchTests
         Assert.Equal(n.Select(x => x.m_MyTime < 5), n.Select(x => x.m_IsPlayed));
         app.Run("click " + panel + "m_Btn_Mute");
         Assert.True(DynamicNoteManager.s_IsMute);
-        app.Run("click " + panel + "m_Btn_Unmute", "click " + panel + "m_Btn_StopPlay");
+        app.Run("click " + panel + "m_Btn_Unmute", "set " + panel + "m_Slider_PlayProgress 8.9", "call DynamicNoteUIManager.TriggerEvent_OnDrag", "click " + panel + "m_Btn_Play", "wait 0.3");
+        Assert.All(DynamicNoteManager.instance.m_SceneAudioListener.GetComponentsInChildren<AudioSource>(), s => Assert.NotNull(s.clip));   // C6 has no clip: silent, gone at once
+        app.Run("click " + panel + "m_Btn_StopPlay");
         Assert.Equal(0, DynamicNoteManager.instance.m_CurPlayTime);
 
         app.Run("click " + panel + "m_Btn_Sing");
@@ -116,7 +124,7 @@ public class PitchTests
         var a4 = n.First(x => x.m_NoteData.m_NoteStep == NoteStep.A && x.m_NoteData.m_Octave == 4);
         Assert.InRange(a4.m_MyScore, 98, 100);
         Assert.Equal(Color.green, a4.m_TestSign.color);
-        Assert.DoesNotContain(n.Where(x => x.NoteType == NoteType.Note), x => x.m_TestSign.color == Color.white);
+        Assert.DoesNotContain(n.Where(x => x.NoteType == NoteType.Note && x.m_NoteData.m_Octave < 6), x => x.m_TestSign.color == Color.white);   // C6 has no reference pitch
         app.Run("click m_Btn_Cancel_TwoBtn", "set " + panel + "m_Slider_PlayProgress 3", "call DynamicNoteUIManager.TriggerEvent_OnDrag");
         Assert.Equal(3, DynamicNoteManager.instance.m_CurPlayTime, 1);   // seeking works again once singing has finished
     }
