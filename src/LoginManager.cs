@@ -384,8 +384,8 @@ public class LoginManager : MonoBehaviour
             NoticeManager.Close();
             NoticeManager.Show("正在验证登录", NoticeType.Type_2);
 
-            string temp_Account = SecurityManager.MD5Encrypt(UIManager.instance.m_InputField_PC_UserName.text, SecurityManager.c_Pss);
-            string temp_Password = SecurityManager.MD5Encrypt(UIManager.instance.m_InputField_PC_UserPassword.text, SecurityManager.c_Pss);
+            string temp_Account = SecurityManager.DESEncrypt(UIManager.instance.m_InputField_PC_UserName.text, SecurityManager.c_Pss);
+            string temp_Password = SecurityManager.DESEncrypt(UIManager.instance.m_InputField_PC_UserPassword.text, SecurityManager.c_Pss);
             string temp_MsgStr = MsgData.RequestMsg_Login(SystemInfo.deviceUniqueIdentifier, temp_Account, temp_Password);
 
             s_MySocket.Send(Encoding.UTF8.GetBytes(temp_MsgStr));
@@ -402,7 +402,7 @@ public class LoginManager : MonoBehaviour
             IPEndPoint temp_EndPoint = new IPEndPoint(IPAddress.Parse(c_IPAddress), c_Port);
             StartConnectServer(1.0f, temp_EndPoint, () => {
 
-                string temp_Account = SecurityManager.MD5Encrypt(UIManager.instance.m_InputField_PC_UserName.text, SecurityManager.c_Pss);
+                string temp_Account = SecurityManager.DESEncrypt(UIManager.instance.m_InputField_PC_UserName.text, SecurityManager.c_Pss);
                 string temp_MsgStr = MsgData.RequestMsg_GetUserVIPLevel(temp_Account);
                 s_MySocket.Send(Encoding.UTF8.GetBytes(temp_MsgStr));
 
@@ -419,7 +419,7 @@ public class LoginManager : MonoBehaviour
             IPEndPoint temp_EndPoint = new IPEndPoint(IPAddress.Parse(c_IPAddress), c_Port);
             StartConnectServer(1.0f, temp_EndPoint, () => {
 
-                string temp_Account = SecurityManager.MD5Encrypt(UIManager.instance.m_InputField_PC_UserName.text, SecurityManager.c_Pss);
+                string temp_Account = SecurityManager.DESEncrypt(UIManager.instance.m_InputField_PC_UserName.text, SecurityManager.c_Pss);
                 string temp_DataStr = JsonConvert.SerializeObject(_newData);
 
                 string temp_MsgStr = MsgData.RequestMsg_SetUSerVIPData(temp_Account, temp_DataStr);
@@ -438,7 +438,7 @@ public class LoginManager : MonoBehaviour
             IPEndPoint temp_EndPoint = new IPEndPoint(IPAddress.Parse(c_IPAddress), c_Port);
             StartConnectServer(1.0f, temp_EndPoint, () => {
 
-                string temp_Account = SecurityManager.MD5Encrypt(UIManager.instance.m_InputField_PC_UserName.text, SecurityManager.c_Pss);
+                string temp_Account = SecurityManager.DESEncrypt(UIManager.instance.m_InputField_PC_UserName.text, SecurityManager.c_Pss);
 
                 string temp_MsgStr = MsgData.RequestMsg_AddUserPurchaseRecord(temp_Account, _newRecord);
                 s_MySocket.Send(Encoding.UTF8.GetBytes(temp_MsgStr));
@@ -500,7 +500,7 @@ public class LoginManager : MonoBehaviour
         {
             IPEndPoint temp_EndPoint = new IPEndPoint(IPAddress.Parse(c_IPAddress), c_Port);
             StartConnectServer(1.0f, temp_EndPoint, () => {
-                string temp_MsgStr = MsgData.RequestMsg_GetAccountData(SecurityManager.MD5Encrypt(_account, SecurityManager.c_Pss));
+                string temp_MsgStr = MsgData.RequestMsg_GetAccountData(SecurityManager.DESEncrypt(_account, SecurityManager.c_Pss));
                 s_MySocket.Send(Encoding.UTF8.GetBytes(temp_MsgStr));
 
                 StartReceivingMsg(_action);
@@ -521,7 +521,7 @@ public class LoginManager : MonoBehaviour
         string temp_DataStr = JsonConvert.SerializeObject(UserCenter.s_LearningDataList);
         IPEndPoint temp_EndPoint = new IPEndPoint(IPAddress.Parse(c_IPAddress), c_Port);
         StartConnectServer(1.0f, temp_EndPoint, () => {
-            _account = SecurityManager.MD5Encrypt(_account, SecurityManager.c_Pss);
+            _account = SecurityManager.DESEncrypt(_account, SecurityManager.c_Pss);
             string temp_MsgStr = MsgData.RequestMsg_UpdateAccountData(_account, temp_DataStr);
             s_MySocket.Send(Encoding.UTF8.GetBytes(temp_MsgStr));
         });
@@ -535,8 +535,8 @@ public class LoginManager : MonoBehaviour
 
         IPEndPoint temp_EndPoint = new IPEndPoint(IPAddress.Parse(c_IPAddress), c_Port);                             // 连接的IP地址和端口号
         StartConnectServer(1.0f, temp_EndPoint, () => {
-            string temp_Account = SecurityManager.MD5Encrypt(UIManager.instance.m_InputField_PC_UserName.text, SecurityManager.c_Pss);
-            string temp_Password = SecurityManager.MD5Encrypt(UIManager.instance.m_InputField_PC_UserPassword.text, SecurityManager.c_Pss);
+            string temp_Account = SecurityManager.DESEncrypt(UIManager.instance.m_InputField_PC_UserName.text, SecurityManager.c_Pss);
+            string temp_Password = SecurityManager.DESEncrypt(UIManager.instance.m_InputField_PC_UserPassword.text, SecurityManager.c_Pss);
             string temp_MsgStr = MsgData.RequestMsg_VerifyAccount(SystemInfo.deviceUniqueIdentifier, temp_Account, temp_Password);
 
             s_MySocket.Send(Encoding.UTF8.GetBytes(temp_MsgStr));

@@ -50,10 +50,10 @@ public class RegisterManager : MonoBehaviour
     {
         VerifyCodeBtnCountdown(m_Btn_Register_VerifyCode, 60, null);
 
-        IPEndPoint ipEndPoint = new IPEndPoint(IPAddress.Parse(LoginManager.c_IPAddress), LoginManager.c_Port); ;
+        IPEndPoint ipEndPoint = new IPEndPoint(IPAddress.Parse(LoginManager.c_IPAddress), LoginManager.c_Port);
         LoginManager.StartConnectServer(1, ipEndPoint, () =>
         {
-            string encryptPhoneNumber = SecurityManager.MD5Encrypt(m_IF_Register_Phone.text, "CHANGEME");
+            string encryptPhoneNumber = SecurityManager.DESEncrypt(m_IF_Register_Phone.text, SecurityManager.c_Pss);
             string msg = MsgData.RequestMsg_GetVerifyCode(encryptPhoneNumber);
             LoginManager.s_MySocket.Send(Encoding.UTF8.GetBytes(msg));
         });
@@ -66,13 +66,13 @@ public class RegisterManager : MonoBehaviour
     {
         NoticeManager.Show("提交信息...", NoticeType.Type_2);
 
-        IPEndPoint ipEndPoint = new IPEndPoint(IPAddress.Parse(LoginManager.c_IPAddress), LoginManager.c_Port); ;
+        IPEndPoint ipEndPoint = new IPEndPoint(IPAddress.Parse(LoginManager.c_IPAddress), LoginManager.c_Port);
         LoginManager.StartConnectServer(1, ipEndPoint, () =>
         {
-            string encryptPhoneNumber = SecurityManager.MD5Encrypt(m_IF_Register_Phone.text, "CHANGEME");
-            string encryptPassword = SecurityManager.MD5Encrypt(m_IF_Register_PasswordRepeat.text, "CHANGEME");
-            string encryptVerifyCode = SecurityManager.MD5Encrypt(m_IF_Register_VerifyCode.text, "CHANGEME");
-            string encryptDeviceID = SecurityManager.MD5Encrypt(SystemInfo.deviceUniqueIdentifier, "CHANGEME");
+            string encryptPhoneNumber = SecurityManager.DESEncrypt(m_IF_Register_Phone.text, SecurityManager.c_Pss);
+            string encryptPassword = SecurityManager.DESEncrypt(m_IF_Register_PasswordRepeat.text, SecurityManager.c_Pss);
+            string encryptVerifyCode = SecurityManager.DESEncrypt(m_IF_Register_VerifyCode.text, SecurityManager.c_Pss);
+            string encryptDeviceID = SecurityManager.DESEncrypt(SystemInfo.deviceUniqueIdentifier, SecurityManager.c_Pss);
 
             switch (s_OperationType)
             {
@@ -283,7 +283,7 @@ public class RegisterManager : MonoBehaviour
 
             LoginManager.StartConnectServer(1, ipEndPoint, () =>
             {
-                LoginManager.SendCheckPhoneExist(SecurityManager.MD5Encrypt(m_IF_Register_Phone.text, "CHANGEME"));
+                LoginManager.SendCheckPhoneExist(SecurityManager.DESEncrypt(m_IF_Register_Phone.text, SecurityManager.c_Pss));
                 LoginManager.StartReceivingMsg();
             });
         }

@@ -8,7 +8,7 @@ public class SecurityManager
     public const string c_Pss = "CHANGEME";
 
     ///DES加密  
-    public static string MD5Encrypt(string pToEncrypt, string sKey)
+    public static string DESEncrypt(string pToEncrypt, string sKey)
     {
         DESCryptoServiceProvider des = new DESCryptoServiceProvider();
         byte[] inputByteArray = Encoding.Default.GetBytes(pToEncrypt);
@@ -26,7 +26,7 @@ public class SecurityManager
         return ret.ToString();
     }
     ///DES解密  
-    public static string MD5Decrypt(string pToDecrypt, string sKey)
+    public static string DESDecrypt(string pToDecrypt, string sKey)
     {
         DESCryptoServiceProvider des = new DESCryptoServiceProvider();
         byte[] inputByteArray = new byte[pToDecrypt.Length / 2];

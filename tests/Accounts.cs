@@ -58,7 +58,7 @@ public static class Accounts
     /// <summary>Another device changes the password, speaking the protocol directly.</summary>
     public static void ChangePasswordElsewhere(string phone, string password)
     {
-        static string Enc(string s) => SecurityManager.MD5Encrypt(s, SecurityManager.c_Pss);
+        static string Enc(string s) => SecurityManager.DESEncrypt(s, SecurityManager.c_Pss);
         static string Send(string msg)
         {
             using var client = new System.Net.Sockets.TcpClient("127.0.0.1", GameServer.c_AccountPort);

@@ -55,8 +55,8 @@ public class GameServer
         }
     }
 
-    private static string Encrypt(string s) => SecurityManager.MD5Encrypt(s, SecurityManager.c_Pss);
-    private static string Decrypt(string s) => SecurityManager.MD5Decrypt(s, SecurityManager.c_Pss);
+    private static string Encrypt(string s) => SecurityManager.DESEncrypt(s, SecurityManager.c_Pss);
+    private static string Decrypt(string s) => SecurityManager.DESDecrypt(s, SecurityManager.c_Pss);
 
     private void Listen(IPAddress address, int port, Func<string, string> serve)
     {
