@@ -139,8 +139,8 @@ public class DataManager : MonoBehaviour
                 _fileURL = _fileURL.Substring(0, _fileURL.LastIndexOf('.'));
             }
             // The cast throws if nothing is found at the path, and then _action is never called.
-            var targetAset = (TextAsset)Resources.Load(_fileURL);
-            _action?.Invoke(targetAset.ToString());
+            var targetAsset = (TextAsset)Resources.Load(_fileURL);
+            _action?.Invoke(targetAsset.ToString());
         }
     }
 
@@ -196,8 +196,8 @@ public class DataManager : MonoBehaviour
                     _fileName = _fileName.Split('.')[0];
                 }
             }
-            var targetAset = Resources.Load<Sprite>(PicturePath + _fileName);
-            _action?.Invoke(targetAset);
+            var targetAsset = Resources.Load<Sprite>(PicturePath + _fileName);
+            _action?.Invoke(targetAsset);
         }
     }
 
@@ -211,7 +211,7 @@ public class DataManager : MonoBehaviour
 
         _dic.Clear();
 
-        var targetList = (List<T>)JsonConvert.DeserializeObject<List<T>>(_text);
+        var targetList = JsonConvert.DeserializeObject<List<T>>(_text);
 
         foreach (T data in targetList)
         {

@@ -130,10 +130,10 @@ public class DynamicNoteUIManager : MonoBehaviour
     void MoveScrollView(float _curPlayTime)
     {
         float duration = DynamicNoteManager.instance.m_CurPlayWholeTime;
-        float startX = m_NotesParent.localScale.x;
+        float scaleX = m_NotesParent.localScale.x;
         // How far the scaled content overhangs the viewport; scrolling runs from 0 to this amount
         // over the whole piece.
-        float widthDiff = m_NotesParent.sizeDelta.x * startX - m_ScrollRect_Notes.sizeDelta.x;
+        float widthDiff = m_NotesParent.sizeDelta.x * scaleX - m_ScrollRect_Notes.sizeDelta.x;
         // The same fixed 133 downward offset as in OpenDynamicNotePanel, so x alone changes while
         // playing.
         m_NotesParent.localPosition = (_curPlayTime / duration) * widthDiff * Vector3.left - Vector3.up * 133f;

@@ -28,7 +28,7 @@ public static class ExtensionMethods
     /// <summary>
     /// 通过获取子物体的Name获取子物体的组件列表
     /// </summary>
-    public static List<T> GetComponentsInChidrenByName<T>(this GameObject _gameObject, string _name, bool _isInactive = true) where T : UnityEngine.Component
+    public static List<T> GetComponentsInChildrenByName<T>(this GameObject _gameObject, string _name, bool _isInactive = true) where T : UnityEngine.Component
     {
         if (_gameObject == null)
             return null;

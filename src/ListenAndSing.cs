@@ -396,22 +396,22 @@ public class ListenAndSing : MonoBehaviour
 
         m_Text_Notice.text = "";
 
-        List<int> tempList = new List<int>();
+        List<int> scoreList = new List<int>();
 
         for (int i = 0; i < m_UserDataList.Length; i++)
         {
             // A segment whose reference stayed 0 scores 100 if the user was silent there too,
             // else 0.
-            float stantardHerzData = m_StandardHerzList[i];
+            float standardHerzData = m_StandardHerzList[i];
             float userHerzData = m_UserHerzList[i];
 
-            int score = GetScore(stantardHerzData, userHerzData);
+            int score = GetScore(standardHerzData, userHerzData);
 
-            tempList.Add(score);
+            scoreList.Add(score);
         }
 
         m_Text_ScoreTitle.gameObject.SetActive(true);
-        m_Text_Score.text = ((int)tempList.Average()).ToString();
+        m_Text_Score.text = ((int)scoreList.Average()).ToString();
 
         VideoManager.instance.m_VideoPlayer.time = 0;
         VideoManager.instance.m_VideoPlayer.Stop();

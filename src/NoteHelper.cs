@@ -187,7 +187,7 @@ public class NoteHelper : MonoBehaviour
                                 }
                                 else if (m_NoteData.m_Beam_1 != NoteBeamType.End)
                                 {
-                                    m_Obj_EighthTail.SetActive(true); ;
+                                    m_Obj_EighthTail.SetActive(true);
                                 }
                             }                               
                         }
@@ -211,7 +211,7 @@ public class NoteHelper : MonoBehaviour
                                 }
                                 else if (m_NoteData.m_Beam_1 != NoteBeamType.End)
                                 {
-                                    m_Obj_SixteenthTail.SetActive(true); ;
+                                    m_Obj_SixteenthTail.SetActive(true);
                                 }
 
                                 // The second beam level only exists on sixteenths. A backward hook
@@ -271,46 +271,46 @@ public class NoteHelper : MonoBehaviour
                 float y = ((int)value - 1) * 7.5f + (m_NoteData.m_Octave - 4) * 7 * 7.5f;
                 transform.localPosition = new Vector2(x, y);
 
-                string _1 = "";
-                string _2 = "";
+                string _clipName = "";
+                string _sharpMark = "";
                 // The clip name is built as octave prefix + "#" + step + "_" + time type, for
                 // example "one_#c_quarter". It is only built for octaves 2 to 5; any other octave
                 // leaves the name empty.
-                string _3 = ((NoteStep)((int)value + m_NoteData.m_Alter)).ToString().ToLower();
-                string _4 = NoteTimeType.ToString().ToLower();
+                string _stepName = ((NoteStep)((int)value + m_NoteData.m_Alter)).ToString().ToLower();
+                string _timeType = NoteTimeType.ToString().ToLower();
                 if (m_NoteData.m_Accidental == NoteAccidentalType.Sharp || m_NoteData.m_Alter > 0)
                 {
-                    _2 = "#";
-                    _3 = value.ToString().ToLower();
+                    _sharpMark = "#";
+                    _stepName = value.ToString().ToLower();
                 }
                 else if(m_NoteData.m_Accidental == NoteAccidentalType.Flat)
                 {
                     // A flat is named by the step one below it, spelled with "#".
-                    _2 = "#";
-                    _3 = ((NoteStep)((int)value - 1)).ToString().ToLower();
+                    _sharpMark = "#";
+                    _stepName = ((NoteStep)((int)value - 1)).ToString().ToLower();
                 }
                 if (m_NoteData.m_Alter != 0)
                 {
-                    _2 = "#";
+                    _sharpMark = "#";
                 }
                 if (m_NoteData.m_Octave == 2)
                 {
-                    _1 = "great_" + _2 + _3 + "_" + _4;
+                    _clipName = "great_" + _sharpMark + _stepName + "_" + _timeType;
                 }
                 else if (m_NoteData.m_Octave == 3)
                 {
-                    _1 = "small_" + _2 + _3 + "_" + _4;
+                    _clipName = "small_" + _sharpMark + _stepName + "_" + _timeType;
                 }
                 else if (m_NoteData.m_Octave == 4)
                 {
-                    _1 = "one_" + _2 + _3 + "_" + _4;
+                    _clipName = "one_" + _sharpMark + _stepName + "_" + _timeType;
                 }
                 else if (m_NoteData.m_Octave == 5)
                 {
-                    _1 = "two_" + _2 + _3 + "_" + _4;
+                    _clipName = "two_" + _sharpMark + _stepName + "_" + _timeType;
                 }
 
-                m_MyPitchClip = Utils.LoadClipByName(_1);
+                m_MyPitchClip = Utils.LoadClipByName(_clipName);
 
                 // The pitch lookup key uses the unaltered step plus octave, so accidentals don't
                 // change m_StandardHerzData. If the key is missing, the previous value stays, and
@@ -551,7 +551,7 @@ public class NoteHelper : MonoBehaviour
         m_MyScore = (int)((1 - Mathf.Clamp01(Mathf.Abs(m_StandardHerzData - m_MySingData) / m_StandardHerzData)) * 100);
         // The level is the signed relative deviation, clamped to [-1, 1]. Below -0.8 shows blue,
         // above 0.8 shows yellow, and anything in between shows green.
-        m_MySingLevel = Mathf.Clamp((float)(m_MySingData - m_StandardHerzData) / (float)m_StandardHerzData, -1f, 1f);
+        m_MySingLevel = Mathf.Clamp((m_MySingData - m_StandardHerzData) / m_StandardHerzData, -1f, 1f);
 
         if (m_MySingLevel >= -1 && m_MySingLevel < -0.8f)
         {

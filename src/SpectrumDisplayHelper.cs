@@ -32,13 +32,13 @@ public class SpectrumDisplayHelper : MonoBehaviour
         if (m_AudioSource.time == m_AudioSource.clip.length)
             return;
 
-        float[] temp = new float[4096];
-        AudioListener.GetSpectrumData(temp, 0, FFTWindow.Rectangular);
+        float[] spectrumDatas = new float[4096];
+        AudioListener.GetSpectrumData(spectrumDatas, 0, FFTWindow.Rectangular);
 
         for (int i = 0; i < m_DisplayUnitCount; i++)
         {
-            float sacleVal = Mathf.Clamp01(temp[i * (4096 / m_DisplayUnitCount / 2)] * 1000);
-            m_DisplayGroup[i].localScale = new Vector3(1, sacleVal, 1);
+            float scaleVal = Mathf.Clamp01(spectrumDatas[i * (4096 / m_DisplayUnitCount / 2)] * 1000);
+            m_DisplayGroup[i].localScale = new Vector3(1, scaleVal, 1);
         }
     }
 
