@@ -102,7 +102,7 @@ public class DynamicNoteManager : MonoBehaviour
     /// </summary>
     public static void CreateDynamicNotes(string _fileName, int _bpm, RectTransform _parent, float _scale = 1, float _yPos = 0)
     {
-        DataManager.DownloadFileString(MusicXMLPath + _fileName + ".musicxml", (UnityAction<string>)((string strData) =>
+        DataManager.DownloadFileString(MusicXMLPath + _fileName + ".musicxml", (string strData) =>
         {
             // Old notes are cleared inside the callback rather than before the download, so the
             // previous score stays on screen until the new data arrives.
@@ -163,7 +163,7 @@ public class DynamicNoteManager : MonoBehaviour
                     {
                         _newMeasure.IsShowHead = true;
                         _newMeasure.Beats = instance.m_Beats;
-                        _newMeasure.BeatType = instance.m_BeatType; ;
+                        _newMeasure.BeatType = instance.m_BeatType;
                         // Only the first measure shows the clef head, time signature and key
                         // fifths. The last measure gets the final bar line instead.
                         _newMeasure.Fifth = GetFifthsInfo(strData);
@@ -449,8 +449,7 @@ public class DynamicNoteManager : MonoBehaviour
             }
             instance.m_CurPlayWholeTime = _WholeTime;
             DynamicNoteUIManager.SetPlayWholeTime(_WholeTime);
-            return;
-        }));
+        });
     }
 
     /// <summary>
@@ -828,7 +827,7 @@ public class DynamicNoteManager : MonoBehaviour
             _newNoteData.m_NoteStep = (NoteStep)UnityEngine.Random.Range(1, 8);
             _newNoteData.m_Duration = 1920;
             _newNoteData.m_NoteType = NoteType.Note;
-            _newNoteData.m_NoteID = (ushort)(i);
+            _newNoteData.m_NoteID = (ushort)i;
             _newNoteData.m_MeasureIndex = (short)(i + 1);
             _newNoteData.m_NoteTimeType = NoteTimeType.Whole;
             _newNoteData.m_Octave = 4;
@@ -851,10 +850,10 @@ public class DynamicNoteManager : MonoBehaviour
             return null;
         }
 
-        IEnumerator _ator = _node.GetEnumerator();
-        while (_ator.MoveNext())
+        IEnumerator _enumerator = _node.GetEnumerator();
+        while (_enumerator.MoveNext())
         {
-            XmlNode _childNode = _ator.Current as XmlNode;
+            XmlNode _childNode = _enumerator.Current as XmlNode;
 
             if ((_childNode.Name == _nodeName && _attribute == null) ||
                 (_childNode.Name == _nodeName && _attribute != null
@@ -909,10 +908,10 @@ public class DynamicNoteManager : MonoBehaviour
             return null;
         }
 
-        IEnumerator _ator = _node.GetEnumerator();
-        while (_ator.MoveNext())
+        IEnumerator _enumerator = _node.GetEnumerator();
+        while (_enumerator.MoveNext())
         {
-            XmlNode _childNode = _ator.Current as XmlNode;
+            XmlNode _childNode = _enumerator.Current as XmlNode;
             if (_childNode.Name == _nodeName)
             {
                 if (_childNode.Attributes != null)
@@ -954,10 +953,10 @@ public class DynamicNoteManager : MonoBehaviour
             return false;
         }
 
-        IEnumerator _ator = _node.GetEnumerator();
-        while (_ator.MoveNext())
+        IEnumerator _enumerator = _node.GetEnumerator();
+        while (_enumerator.MoveNext())
         {
-            if ((_ator.Current as XmlNode).Name == _nodeName)
+            if ((_enumerator.Current as XmlNode).Name == _nodeName)
             {
                 return true;
             }
@@ -991,10 +990,10 @@ public class DynamicNoteManager : MonoBehaviour
         List<string> _stringResult = new List<string>();
         foreach (XmlNode _childNode in _node.ChildNodes)
         {
-            IEnumerator _ator = _childNode.GetEnumerator();
-            while (_ator.MoveNext())
+            IEnumerator _enumerator = _childNode.GetEnumerator();
+            while (_enumerator.MoveNext())
             {
-                XmlNode _childChildNode = _ator.Current as XmlNode;
+                XmlNode _childChildNode = _enumerator.Current as XmlNode;
                 if (_childChildNode.Name == _nodeName)
                 {
                     if (_childChildNode.Attributes != null)
@@ -1025,10 +1024,10 @@ public class DynamicNoteManager : MonoBehaviour
         List<SlurData> _slurDataResult = new List<SlurData>();
         foreach (XmlNode _childNode in _node.ChildNodes)
         {
-            IEnumerator _ator = _childNode.GetEnumerator();
-            while (_ator.MoveNext())
+            IEnumerator _enumerator = _childNode.GetEnumerator();
+            while (_enumerator.MoveNext())
             {
-                XmlNode _childChildNode = _ator.Current as XmlNode;
+                XmlNode _childChildNode = _enumerator.Current as XmlNode;
                 if (_childChildNode.Name == "slur")
                 {
                     if (_childChildNode.Attributes != null)

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using static System.Net.Mime.MediaTypeNames;
 
 public class MsgData
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using static System.Net.Mime.MediaTypeNames;
 
 /// <summary>
 /// 消息制作：类型不同的数据

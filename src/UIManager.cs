@@ -1678,8 +1678,7 @@ public class UIManager : MonoBehaviour
             m_Toggle_PC_RememberPassword.isOn = _tmpbool;
             if (_tmpbool)
             {
-                string _tmpStr = PlayerPrefs.GetString("Password");
-                m_InputField_PC_UserPassword.text = _tmpStr;
+                m_InputField_PC_UserPassword.text = PlayerPrefs.GetString("Password");
             }
             else
                 m_InputField_PC_UserPassword.text = "";
@@ -1786,7 +1785,7 @@ public class UIManager : MonoBehaviour
 
         // 当前5/100这样的形式
         float curNum = m_TargetPosX / m_Img_MultiPicPrefab.GetComponent<RectTransform>().sizeDelta.x + 1;
-        m_Text_PicturePageNum.text = (curNum).ToString() + "/" + m_TotalPageNum.ToString();
+        m_Text_PicturePageNum.text = curNum.ToString() + "/" + m_TotalPageNum.ToString();
     }
 
 
