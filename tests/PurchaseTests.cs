@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Xunit;
 
-// Job 24: the payment panel, discount codes, and paying through the WeChat Pay stand-in.
+// The payment panel, discount codes, and paying through the WeChat Pay stand-in.
 public class PurchaseTests
 {
     private const string c_Pay = "WeChatUIManager/Panel_WeChatPay/";
